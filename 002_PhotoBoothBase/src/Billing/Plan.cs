@@ -1,0 +1,12 @@
+using Square.Models;
+
+namespace PhotoBooth.Base.Billing
+{
+	/// <summary>
+	/// Billing plan; currently has no members.
+	/// </summary>
+	public class Plan
+	{
+		public Plan() { }
+	}
+}

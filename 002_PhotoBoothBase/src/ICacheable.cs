@@ -1,0 +1,14 @@
+namespace PhotoBooth.Base
+{
+    public interface ICacheable
+    {
+
+        CacheKey ParentItem { get; }
+
+        bool IsDirty { get; set; }
+
+
+        void Cache(double? cacheSeconds = null);
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace PhotoBooth.Base
+{
+    public interface IHasReferenceFields
+    {
+
+        void LoadReferences();
+
+    }
+}

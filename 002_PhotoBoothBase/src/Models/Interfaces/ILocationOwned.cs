@@ -1,0 +1,9 @@
+using System;
+
+namespace PhotoBooth.Base.Models.Interfaces
+{
+    public interface ILocationOwned
+    {
+        Guid LocationID { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace PhotoBooth.Base.Models.Print
+{
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum PrinterType
+    {
+        Photo,
+        FullPage
+    }
+}

@@ -1,0 +1,15 @@
+using PhotoBooth.Base.Models.Query;
+
+namespace PhotoBooth.Base.Models
+{
+    /// <summary>
+    /// Holds no state.
+    /// </summary>
+    public class QueryFilter
+    {
+        public QueryFilter()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace PhotoBooth.Base.Models.Template
+{
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum PhotoLookupType
+    {
+        Dynamic,
+        Template
+    }
+}

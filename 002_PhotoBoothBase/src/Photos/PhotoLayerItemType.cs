@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using PhotoBooth.Base.Properties;
+using PhotoBooth.Base.Utils;
+
+namespace PhotoBooth.Base.Photos
+{
+    public enum PhotoLayerItemType
+    {
+        Text,
+        Image
+    }
+}

@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace PhotoBooth.Base
+{
+    public enum SizeUnit
+    {
+        Inches,
+        Centimeters,
+        Feet,
+        Meters
+    }
+}

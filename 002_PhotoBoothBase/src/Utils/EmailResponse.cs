@@ -1,0 +1,5 @@
+namespace PhotoBooth.Base.Utils;
+
+public class EmailResponse {
+    public EmailStatus Status { get; set; }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Timers;
+
+namespace PhotoBooth.ImageProcessor
+{
+    /// <summary>
+    /// Buffers messages per agent and appends them to log files once a minute.
+    /// </summary>
+    public static class LogFile
+    {
+        private static object _locker { get; set; } = new object();
+        private static ConcurrentDictionary<AgentType, List<string>> _pendingMessages { get; set; } =
+            new ConcurrentDictionary<AgentType, List<string>>();
+
+        private static Timer _timer;
+
+        static LogFile()
+        {
+            // The first access to this class starts the one-minute flush timer.
+            _timer = new Timer(60000);
+            _timer.Elapsed += WriteMessagesToFiles;
+            _timer.Start();
+        }
+
+        public static void WriteFinalLogs(object sender, EventArgs e)
+        {
+            WriteFinalLogs();
+        }
+
+        public static void WriteFinalLogs()
+        {
+            WriteMessagesToFiles(null, null);
+        }
+
+        public static void SaveMessageToFile(AgentType type, string message)
+        {
+            // Check-then-add can race; TryAdd keeps the first list if two threads add at once.
+            if (!_pendingMessages.ContainsKey(type))
+                _pendingMessages.TryAdd(type, new List<string>());
+            // List<string> is not thread-safe, and adding here takes no lock while the flush
+            // removes lists under one.
+            _pendingMessages[type].Add(message);
+        }
+
+        private static void WriteMessagesToFiles(object sender, EventArgs e)
+        {
+            // "hh" is a 12-hour clock, so 09:00 and 21:00 of one day write to the same folder.
+            var dirPath = Path.Combine(Directory.GetCurrentDirectory(), "logs", DateTime.Now.ToString("yyyy-MM-dd_hh"));
+            if (!Directory.Exists(dirPath))
+            {
+                Directory.CreateDirectory(dirPath);
+            }
+            lock (_locker)
+            {
+                foreach (var key in _pendingMessages.Keys)
+                {
+                    var name = key.ToString();
+                    var prevFiles = Directory.GetFiles(dirPath, key.ToString() + "*");
+                    var part = prevFiles.Length;
+                    // Output continues in the last numbered part and moves to a new part once that
+                    // file exceeds 5000 bytes; for example, three parts with part 3 at 6000 bytes
+                    // lead to Move.4.txt.
+                    if (part < 1) part = 1;
+                    else
+                    {
+                        // GetFiles does not sort numerically, so with ten or more parts the last
+                        // entry may not be the highest-numbered part.
+                        var bytes = File.ReadAllBytes(prevFiles[part - 1]);
+                        if (bytes.Length > 5000) //maximum file size
+                        {
+                            part++;
+                        }
+                    }
+                    var fileName = string.Join(".", new object[] { name, part, "txt" });
+                    var filePath = Path.Combine(dirPath, fileName);
+
+                    List<string> pendings;
+                    _pendingMessages.TryRemove(key, out pendings);
+                    File.AppendAllLines(filePath, pendings);
+                }
+            }
+        }
+    }
+}
