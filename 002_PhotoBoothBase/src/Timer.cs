@@ -1,4 +1,3 @@
-using PhotoBooth.Base.Logs;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

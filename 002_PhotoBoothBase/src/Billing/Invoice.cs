@@ -1,4 +1,3 @@
-using Square.Models;
 
 namespace PhotoBooth.Base.Billing
 {

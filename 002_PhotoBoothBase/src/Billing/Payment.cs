@@ -1,4 +1,3 @@
-using Square.Models;
 using System.Linq;
 
 namespace PhotoBooth.Base.Billing

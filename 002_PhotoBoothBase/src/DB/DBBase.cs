@@ -1,8 +1,5 @@
 using Newtonsoft.Json;
-using PhotoBooth.Base.Config;
 using PhotoBooth.Base.Models;
-using PhotoBooth.Base.Models.Factories;
-using PhotoBooth.Base.Reporting;
 using PhotoBooth.Base.Utils;
 using PreMailer.Net.Extensions;
 using System;

@@ -2,8 +2,6 @@ using Newtonsoft.Json;
 using PhotoBooth.Base.DB;
 using PhotoBooth.Base.Exceptions;
 using PhotoBooth.Base.Models.Base;
-using PhotoBooth.Base.Models.Checkout;
-using PhotoBooth.Base.Models.Media;
 using PhotoBooth.Base.Models.Print;
 using PhotoBooth.Base.Utils;
 using System;

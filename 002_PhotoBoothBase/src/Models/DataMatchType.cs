@@ -1,4 +1,3 @@
-using PhotoBooth.Base.CloudStorage;
 using PhotoBooth.Base.Models.Base;
 using PhotoBooth.Base.Utils;
 using System;

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PhotoBooth.Base.Exceptions;
 using PhotoBooth.Base.Models.Base;
-using PhotoBooth.Base.Models.Ecommerce;
 using PhotoBooth.Base.Utils;
 using System;
 

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PhotoBooth.Base.DB;
 using PhotoBooth.Base.Models.Base;
-using PhotoBooth.Base.Models.Constants;
 using PhotoBooth.Base.Models.Interfaces;
 using PhotoBooth.Base.Models.Print;
 using PhotoBooth.Base.Models.Store;

@@ -40,7 +40,7 @@ namespace PhotoBooth.Base.Models
             }
             catch (Exception ex)
             {
-                LogUtil.LogException(ex, Constants.EventType.Error);
+                LogUtil.LogException(ex, EventType.Error);
                 return new Dictionary<string, object>();
             }
         }

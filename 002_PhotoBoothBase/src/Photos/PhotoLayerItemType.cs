@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PhotoBooth.Base.Properties;
 using PhotoBooth.Base.Utils;
 
 namespace PhotoBooth.Base.Photos

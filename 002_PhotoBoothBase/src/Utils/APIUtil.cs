@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using PhotoBooth.Base.API;
 using PhotoBooth.Base.Models;
 using PhotoBooth.Base.Models.Base;
-using PhotoBooth.Base.Models.GoDaddy;
 using PhotoBooth.Base.Models.Print;
 using PhotoBooth.Base.Models.Template;
 using PhotoBooth.Base.Models.Template.V2;

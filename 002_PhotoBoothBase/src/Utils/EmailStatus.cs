@@ -1,8 +1,6 @@
 using System.Net.Mail;
-using PhotoBooth.Base.CloudStorage;
 using PhotoBooth.Base.Exceptions;
 using PhotoBooth.Base.Models;
-using PhotoBooth.Base.Properties;
 using PhotoBooth.Base.Models.Base;
 
 namespace PhotoBooth.Base.Utils
@@ -11,6 +9,7 @@ namespace PhotoBooth.Base.Utils
     {
         New = 0,
         Sent = 1,
-        Error = 2
+        Error = 2,
+        Success = 3
     }
 }

@@ -256,7 +256,7 @@ namespace PhotoBooth.Base.Models.Base
                 // local ones.
                 if (result.Any())
                 {
-                    RecastUtil.Recast(this, result.First());
+                    RecastUtil.Recast(this, result.First(), false);
                 }
             }
         }

@@ -1,5 +1,4 @@
 using PhotoBooth.Base.Exceptions;
-using PhotoBooth.Base.Properties;
 using PhotoBooth.Base.Utils;
 using System.Data.SqlClient;
 using static System.Net.Mime.MediaTypeNames;

@@ -1,5 +1,4 @@
 using PhotoBooth.Base.Models.Interfaces;
-using PhotoBooth.Base.Templating;
 using PhotoBooth.Base.Utils;
 using System;
 using System.Collections.Generic;

@@ -129,7 +129,7 @@ namespace PhotoBooth.Base.Models.Base
         /// </summary>
         public static User GetByEmail(string email)
         {
-            var list = GetList<User>(new List<ColumnSearch>() { new ColumnSearch(nameof(Email), email, DataMatchType.ExactMatch) }).Results;
+            var list = GetList<User>(new List<ColumnSearch>() { new ColumnSearch(nameof(Email), email, DataMatchType.ExactMatch) }, nameof(DateCreated)).Results;
 
             if (list.Count == 1)
             {

@@ -1,4 +1,3 @@
-using PhotoBooth.Base.Extensions;
 using PhotoBooth.Base.Models.Template;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 using Microsoft.SqlServer.Server;
 using PhotoBooth.Base.Models.Base;
-using PhotoBooth.Base.Models.Drupal;
 using PhotoBooth.Base.Models.Template;
 using PhotoBooth.Base.Utils;
 using System;

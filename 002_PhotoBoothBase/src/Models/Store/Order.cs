@@ -14,7 +14,7 @@ namespace PhotoBooth.Base.Models.Store
         /// <summary>
         /// GUID of the cart which is associated with this order.
         /// </summary>
-        [PhotoBooth.Base.Models.Base.TableReference(typeof(Cart), "GUID")]
+        [TableReference(typeof(Cart), "GUID")]
         public Guid CartGUID { get; set; }
 
         /// <summary>

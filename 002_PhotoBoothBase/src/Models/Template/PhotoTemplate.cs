@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using PhotoBooth.Base.DB;
 using PhotoBooth.Base.Models.Base;
-using PhotoBooth.Base.Models.Cloud;
 using PhotoBooth.Base.Models.Interfaces;
 using PhotoBooth.Base.Utils;
 using Formatting = Newtonsoft.Json.Formatting;
@@ -46,7 +45,7 @@ namespace PhotoBooth.Base.Models.Template
 
 		[TableReference(typeof(Account), "GUID")]
 		public Guid AccountID { get; set; }
-		public PhotoLookup LastLookup = new PhotoLookup(PhotoLookupType.Template);
+		public PhotoLookup LastLookup = new PhotoLookup(PhotoLookupType.Template, 0);
 		
 		[TableReference(typeof(Location), "GUID")]
 		public Guid? LocationID { get; set; }
