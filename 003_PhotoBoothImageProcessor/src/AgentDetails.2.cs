@@ -1,9 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using PhotoBooth.Base.API;
-using PhotoBooth.Base.Models.Responses;
 using PhotoBooth.Base.Utils;
-using RawPrinterHelper;
 using PhotoBooth.Base.Models;
 using PhotoBooth.Base.Exceptions;
 using PhotoBooth.Base.Models.Template;

@@ -133,8 +133,8 @@ namespace PhotoBooth.ImageProcessor
                     {
                         var success = true;
                         var message = string.Empty;
-                        job.Status = PrintStatus.Printing;
-                        // The job is marked Printing on the server before any item is sent.
+                        job.Status = PrintStatus.InProgress;
+                        // The job is marked InProgress on the server before any item is sent.
                         APIUtil.Update(token, job);
                         try
                         {
@@ -175,9 +175,9 @@ namespace PhotoBooth.ImageProcessor
                         {
                             job.Attempts++;
                             // A failed job goes back to Pending until its fourth attempt, then
-                            // Errored; for example Attempts 3 gives Pending and Attempts 4 gives
-                            // Errored.
-                            job.Status = success ? PrintStatus.Complete : job.Attempts < 4 ? PrintStatus.Pending : PrintStatus.Errored;
+                            // Error; for example Attempts 3 gives Pending and Attempts 4 gives
+                            // Error.
+                            job.Status = success ? PrintStatus.Complete : job.Attempts < 4 ? PrintStatus.Pending : PrintStatus.Error;
                             job.IsComplete = success;
                             job.StatusMessage = message;
                             APIUtil.Update(token, job);
