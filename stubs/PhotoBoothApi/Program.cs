@@ -125,8 +125,8 @@ api.MapPost("/photo/delete/{guid:guid}", (Guid guid) =>
 api.MapPost("/template/v2/get-active-by-location", async (HttpRequest request) =>
 {
     var body = await Body.Read(request);
-    var locationID = body.GetGuid("locationID");
-    var templates = data.Templates.Where(t => t.IsActive && t.AccountID == body.GetGuid("accountID") && (t.LocationID is null || t.LocationID == locationID));
+    var (accountID, locationID) = (body.GetGuid("accountID"), body.GetGuid("locationID"));
+    var templates = data.Templates.Where(t => t.IsActive && t.AccountID == accountID && (t.LocationID is null || t.LocationID == locationID));
     // The template's layers, static images and tokens travel as JSON text, as the V2 template stores them.
     return Answer.Ok(templates.Select(t => new
     {
