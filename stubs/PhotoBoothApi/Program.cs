@@ -3,7 +3,7 @@
 // Its data comes from the JSON file named last on the command line and is kept in memory; uploaded
 // files are kept in a folder (--files, a temp folder by default) and served back under /files/.
 // Every answer is an APIResponse {Data, IsValid, Message}; every /api call but sign-in needs a
-// session token in the header "noe-auth".
+// session token in the header "noe-auth". Each print job update is written to the console.
 //   dotnet run --project stubs/PhotoBoothApi -- --urls http://127.0.0.1:5080 stubs/PhotoBoothApi/sample-data.json
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
@@ -15,10 +15,18 @@ var builder = WebApplication.CreateBuilder(args);
 builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
 var app = builder.Build();
 
-var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(args[^1]), new JsonSerializerOptions(JsonSerializerDefaults.Web))!;
+var web = new JsonSerializerOptions(JsonSerializerDefaults.Web);
+var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(args[^1]), web)!;
 var filesDir = Directory.CreateDirectory(app.Configuration["files"] ?? Path.Combine(Path.GetTempPath(), "PhotoBoothApi")).FullName;
 var sessions = new ConcurrentDictionary<string, Session>();
 var photos = new ConcurrentDictionary<Guid, Photo>();
+var jobs = new ConcurrentDictionary<Guid, PrintJob>(data.PrintQueues.ToDictionary(j => j.GUID));
+var cancels = new ConcurrentDictionary<Guid, bool>(data.Cancellations.ToDictionary(l => l, l => true));
+// A print item's URL that is only a file name names a file beside the data file, served from the files folder.
+foreach (var name in data.PrintQueues.SelectMany(j => j.Items).Select(i => (string)i["URL"]!).Where(u => !u.Contains("://")))
+{
+    File.Copy(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(args[^1]))!, name), Path.Combine(filesDir, name), true);
+}
 long lastID = 1000;
 
 app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(filesDir), RequestPath = "/files" });
@@ -158,6 +166,54 @@ api.MapPost("/template/save-rendering-files", async (HttpRequest request) =>
     return Answer.Ok(renderings);
 });
 
+api.MapPost("/printer/get-default-by-location", async (HttpRequest request) =>
+{
+    var locationID = (await Body.Read(request)).GetGuid("locationID");
+    var printer = data.Printers.FirstOrDefault(p => p.LocationID == locationID && p.IsDefault && p.IsActive);
+    return printer is null ? Answer.Fail("No default printer found") : Answer.Ok(printer);
+});
+
+api.MapPost("/printer/get-all-by-location", async (HttpRequest request) =>
+{
+    var locationID = (await Body.Read(request)).GetGuid("locationID");
+    return Answer.Ok(data.Printers.Where(p => p.LocationID == locationID && p.IsActive));
+});
+
+// The ten oldest Pending or Retry jobs of the location.
+api.MapPost("/printer/get-queue-by-location", async (HttpRequest request) =>
+{
+    var locationID = (await Body.Read(request)).GetGuid("locationID");
+    var pending = jobs.Values.Where(j => j.LocationID == locationID && j.Status is PrintStatus.Pending or PrintStatus.Retry)
+        .OrderBy(j => j.DateCreated).Take(10).ToList();
+    foreach (var item in pending.SelectMany(j => j.Items).Where(i => !((string)i["URL"]!).Contains("://")))
+    {
+        item["URL"] = FileURL(request, (string)item["URL"]!);
+    }
+    return Answer.Ok(pending);
+});
+
+api.MapPost("/printer/check-for-cancels", async (HttpRequest request) =>
+    Answer.Ok(cancels.ContainsKey((await Body.Read(request)).GetGuid("locationID"))));
+
+api.MapPost("/printer/clear-cancellations", async (HttpRequest request) =>
+{
+    cancels.TryRemove((await Body.Read(request)).GetGuid("locationID"), out _);
+    return Answer.Ok(true);
+});
+
+// As a save on the server, a job not held yet is added.
+api.MapPost("/printqueue/update/{guid:guid}", async (Guid guid, HttpRequest request) =>
+{
+    var sent = (await request.ReadFromJsonAsync<PrintJob>(web))!;
+    var job = jobs.GetOrAdd(guid, _ => new PrintJob
+    {
+        ID = Interlocked.Increment(ref lastID), GUID = guid, PrinterGUID = sent.PrinterGUID, LocationID = sent.LocationID, DateCreated = DateTime.UtcNow,
+    });
+    (job.Status, job.Attempts, job.StatusMessage, job.IsComplete, job.Items) = (sent.Status, sent.Attempts, sent.StatusMessage, sent.IsComplete, sent.Items);
+    Console.WriteLine($"Print job {guid}: {job.Status}, attempts {job.Attempts}, {job.Items.Count(i => (bool?)i["IsComplete"] == true)} of {job.Items.Count} item(s) complete. {job.StatusMessage}");
+    return Answer.Ok(job);
+});
+
 app.Run();
 
 // A user session lasts a day, a location session 30 days, as the library's AppConfig has them.
@@ -174,7 +230,8 @@ record User(Guid GUID, string Email, string Password, Guid AccountID);
 record Location(long ID, Guid GUID, string Name, string DescriptiveName, Guid AccountID);
 record Template(long ID, Guid GUID, string Name, string TemplateType, Guid AccountID, Guid? LocationID, bool IsActive, int WidthPx, int HeightPx,
     JsonArray Layers, JsonArray StaticImages, JsonArray Tokens);
-record Data(List<User> Users, List<Location> Locations, List<Template> Templates);
+record Printer(long ID, Guid GUID, string Name, string Alias, string PaperType, Guid? LocationID, Guid AccountID, bool IsDefault, bool IsActive, string RawSizes);
+record Data(List<User> Users, List<Location> Locations, List<Template> Templates, List<Printer> Printers, List<PrintJob> PrintQueues, List<Guid> Cancellations);
 
 record Session(Guid ObjectGUID, string Token, DateTime DateExpires, Guid AccountID);
 
@@ -187,6 +244,25 @@ class Photo
     public int HeightInPx { get; set; }
     public DateTime DateCreated { get; set; }
     public DateTime? DateTaken { get; set; }
+}
+
+enum PrintStatus { Pending, Retry, InProgress, Complete, Error, Cancelled }
+
+/// <summary>
+/// A print queue: its items (GUID, RenderedTemplateGUID, URL, Orientation, IsComplete) are kept as sent.
+/// </summary>
+class PrintJob
+{
+    public long ID { get; set; }
+    public Guid GUID { get; set; }
+    public Guid PrinterGUID { get; set; }
+    public Guid? LocationID { get; set; }
+    public PrintStatus Status { get; set; }
+    public string? StatusMessage { get; set; }
+    public int Attempts { get; set; }
+    public bool IsComplete { get; set; }
+    public DateTime DateCreated { get; set; }
+    public List<JsonObject> Items { get; set; } = new();
 }
 
 static class Answer

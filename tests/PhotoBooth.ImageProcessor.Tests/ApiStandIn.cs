@@ -1,5 +1,6 @@
 using PhotoBooth.Base.Utils;
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -15,9 +16,10 @@ namespace PhotoBooth.ImageProcessor.Tests
 
     /// <summary>
     /// The web API stand-in (stubs/PhotoBoothApi) with its sample data, on the address the tests'
-    /// App.config names; ended when the collection's tests are done. It also signs one config in
-    /// for the Upload agent, which, like the main window's, lives for the whole run: the agent's
-    /// timer is static and keeps the config of its first start.
+    /// App.config names, and the lines it writes; ended when the collection's tests are done. It
+    /// also signs one config in at the Main Hall for the Upload and Print agents, which, like the
+    /// main window's, live for the whole run: each agent's timer is static and keeps the config of
+    /// its first start.
     /// </summary>
     public sealed class ApiStandIn : IDisposable
     {
@@ -25,9 +27,12 @@ namespace PhotoBooth.ImageProcessor.Tests
         public const string Password = "booth-pass";
         public static readonly Guid MainHall = new Guid("44f1bd05-d126-48e2-87c0-9388c192a226");
 
+        public readonly DateTime Started = DateTime.Now;
         public readonly string FilesDir = Workspace.NewFolder();
-        public readonly LocalConfig UploadConfig;
+        public readonly ConcurrentQueue<string> Output = new ConcurrentQueue<string>();
+        public readonly LocalConfig Config;
         public readonly UploadAgent Uploader;
+        public readonly PrintAgent Printing;
         private readonly Process _process;
 
         public ApiStandIn()
@@ -40,16 +45,30 @@ namespace PhotoBooth.ImageProcessor.Tests
             var api = new Uri(PropsUtil.API_URL);
             _process = Process.Start(new ProcessStartInfo("dotnet",
                 $"\"{dll}\" --urls {api.GetLeftPart(UriPartial.Authority)} --files \"{FilesDir}\" --Logging:LogLevel:Default=Warning \"{Path.Combine(stub, "sample-data.json")}\"")
-            { UseShellExecute = false });
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            _process.OutputDataReceived += (s, e) => Output.Enqueue(e.Data);
+            _process.BeginOutputReadLine();
             Workspace.WaitFor(() => Listening(api));
 
-            UploadConfig = Workspace.NewConfig();
+            Config = SignIn(MainHall);
+            Uploader = new UploadAgent(Config) { DoRun = true };
+            Printing = new PrintAgent(Config) { DoRun = true };
+        }
+
+        /// <summary>
+        /// A new config signed in at the location, as the login dialog leaves it.
+        /// </summary>
+        public static LocalConfig SignIn(Guid locationID)
+        {
+            var config = Workspace.NewConfig();
             var session = APIUtil.Login(Email, Password);
-            var location = APIUtil.GetLocationsByUser(session.Token, session.ObjectGUID).Single(l => l.GUID == MainHall);
-            UploadConfig.AccountID = location.AccountID;
-            UploadConfig.LocationID = location.GUID;
-            UploadConfig.Token = APIUtil.CreateLocationSession(session.Token, location.GUID).Token;
-            Uploader = new UploadAgent(UploadConfig) { DoRun = true };
+            var location = APIUtil.GetLocationsByUser(session.Token, session.ObjectGUID).Single(l => l.GUID == locationID);
+            config.AccountID = location.AccountID;
+            config.LocationID = location.GUID;
+            var locationSession = APIUtil.CreateLocationSession(session.Token, location.GUID);
+            config.Token = locationSession.Token;
+            config.TokenExpires = locationSession.DateExpires;
+            return config;
         }
 
         private bool Listening(Uri api)

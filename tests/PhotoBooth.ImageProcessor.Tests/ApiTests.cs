@@ -23,7 +23,7 @@ namespace PhotoBooth.ImageProcessor.Tests
         public ApiTests(ApiStandIn api)
         {
             _api = api;
-            _config = api.UploadConfig;
+            _config = api.Config;
             using (var bmp = new Bitmap(640, 480))
             using (var ms = new MemoryStream())
             {
@@ -37,11 +37,6 @@ namespace PhotoBooth.ImageProcessor.Tests
         }
 
         private string Complete => Path.Combine(_config.ProcessingDirectory, "complete", DateTime.Now.ToString("yyyy-MM-dd"));
-
-        private static string[] Files(string dir, string pattern)
-        {
-            return Directory.Exists(dir) ? Directory.GetFiles(dir, pattern) : new string[0];
-        }
 
         private void Upload(UploadStrategy strategy, Action whileRunning)
         {
@@ -103,7 +98,7 @@ namespace PhotoBooth.ImageProcessor.Tests
             File.WriteAllBytes(Path.Combine(_config.ProcessingDirectory, "IMG_1.jpg"), _photo);
             var before = Directory.GetFiles(_api.FilesDir);
 
-            Upload(UploadStrategy.RealTime, () => Workspace.WaitFor(() => Files(Complete, "*-IMG_1.jpg").Any()));
+            Upload(UploadStrategy.RealTime, () => Workspace.WaitFor(() => Workspace.Files(Complete, "*-IMG_1.jpg").Any()));
 
             var stored = Directory.GetFiles(_api.FilesDir).Except(before).ToList();
             Assert.Equal(2, stored.Count);
@@ -127,16 +122,16 @@ namespace PhotoBooth.ImageProcessor.Tests
 
             Upload(UploadStrategy.Bulk, () =>
             {
-                Workspace.WaitFor(() => Files(bulk, "*.jpg").Any());
-                stored = Path.Combine(_api.FilesDir, Path.GetFileName(Files(bulk, "*.jpg").Single()));
+                Workspace.WaitFor(() => Workspace.Files(bulk, "*.jpg").Any());
+                stored = Path.Combine(_api.FilesDir, Path.GetFileName(Workspace.Files(bulk, "*.jpg").Single()));
                 Assert.Empty(File.ReadAllBytes(stored));
 
                 Assert.Equal(1, UploadAgent.ProcessBulkFiles(_api.Uploader, _config));
             });
 
             Assert.Equal(_photo, File.ReadAllBytes(stored));
-            Assert.Empty(Files(bulk, "*.jpg"));
-            Assert.Single(Files(Complete, "*-" + Path.GetFileName(stored)));
+            Assert.Empty(Workspace.Files(bulk, "*.jpg"));
+            Assert.Single(Workspace.Files(Complete, "*-" + Path.GetFileName(stored)));
         }
 
         [Fact]
@@ -148,12 +143,12 @@ namespace PhotoBooth.ImageProcessor.Tests
 
             Upload(UploadStrategy.DownTime, () =>
             {
-                Workspace.WaitFor(() => (parked = Files(latent, "*.jpg").SingleOrDefault()) != null);
+                Workspace.WaitFor(() => (parked = Workspace.Files(latent, "*.jpg").SingleOrDefault()) != null);
                 Workspace.WaitFor(() => !File.Exists(parked));
             });
 
             Assert.Equal(_photo, File.ReadAllBytes(Path.Combine(_api.FilesDir, Path.GetFileName(parked))));
-            Assert.Single(Files(Complete, "*-" + Path.GetFileName(parked)));
+            Assert.Single(Workspace.Files(Complete, "*-" + Path.GetFileName(parked)));
         }
 
         [Fact]
@@ -165,7 +160,7 @@ namespace PhotoBooth.ImageProcessor.Tests
             Upload(UploadStrategy.RealTime, () => Workspace.WaitFor(() => File.Exists(error), 60));
 
             Assert.Equal(5, _api.Uploader.MessageQueue.Count(m => m == "Error with bad.jpg (bad.jpg is not an image)"));
-            Assert.Empty(Files(_config.ProcessingDirectory, "*.jpg"));
+            Assert.Empty(Workspace.Files(_config.ProcessingDirectory, "*.jpg"));
         }
     }
 }

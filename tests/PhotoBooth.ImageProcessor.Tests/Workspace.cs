@@ -45,6 +45,11 @@ namespace PhotoBooth.ImageProcessor.Tests
             return Directory.CreateDirectory(Path.Combine(Root, Guid.NewGuid().ToString("N"))).FullName;
         }
 
+        public static string[] Files(string dir, string pattern)
+        {
+            return Directory.Exists(dir) ? Directory.GetFiles(dir, pattern) : new string[0];
+        }
+
         /// <summary>
         /// Pumps the UI thread's messages until the condition holds.
         /// </summary>
