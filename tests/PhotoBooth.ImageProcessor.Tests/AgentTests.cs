@@ -17,10 +17,7 @@ namespace PhotoBooth.ImageProcessor.Tests
             File.WriteAllText(Path.Combine(card, "notes.txt"), "not a photo");
             var agent = new MoveAgent(config) { DoRun = true };
 
-            agent.Start(config);
-            Workspace.WaitFor(() => File.Exists(Path.Combine(config.ProcessingDirectory, "IMG_0001.JPG")));
-            agent.Stop(config);
-            Workspace.WaitFor(() => agent.Status == AgentStatus.Stopped);
+            Workspace.Run(agent, config, () => Workspace.WaitFor(() => File.Exists(Path.Combine(config.ProcessingDirectory, "IMG_0001.JPG"))));
 
             Assert.False(File.Exists(Path.Combine(card, "DCIM", "IMG_0001.JPG")));
             Assert.True(File.Exists(Path.Combine(card, "notes.txt")));

@@ -46,7 +46,10 @@ namespace PhotoBooth.ImageProcessor.Tests
             _process = Process.Start(new ProcessStartInfo("dotnet",
                 $"\"{dll}\" --urls {api.GetLeftPart(UriPartial.Authority)} --files \"{FilesDir}\" --Logging:LogLevel:Default=Warning \"{Path.Combine(stub, "sample-data.json")}\"")
             { UseShellExecute = false, RedirectStandardOutput = true });
-            _process.OutputDataReceived += (s, e) => Output.Enqueue(e.Data);
+            _process.OutputDataReceived += (s, e) =>
+            {
+                if (e.Data != null) Output.Enqueue(e.Data);
+            };
             _process.BeginOutputReadLine();
             Workspace.WaitFor(() => Listening(api));
 

@@ -41,17 +41,7 @@ namespace PhotoBooth.ImageProcessor.Tests
         private void Upload(UploadStrategy strategy, Action whileRunning)
         {
             _config.Strategy = strategy;
-            _api.Uploader.Start(_config);
-            try
-            {
-                whileRunning();
-            }
-            finally
-            {
-                Workspace.WaitFor(() => _api.Uploader.Status == AgentStatus.Running);
-                _api.Uploader.Stop(_config);
-                Workspace.WaitFor(() => _api.Uploader.Status == AgentStatus.Stopped);
-            }
+            Workspace.Run(_api.Uploader, _config, whileRunning);
         }
 
         [Fact]

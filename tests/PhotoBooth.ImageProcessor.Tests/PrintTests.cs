@@ -28,17 +28,7 @@ namespace PhotoBooth.ImageProcessor.Tests
 
         private void Print(Func<bool> until, int seconds)
         {
-            _api.Printing.Start(_api.Config);
-            try
-            {
-                Workspace.WaitFor(until, seconds);
-            }
-            finally
-            {
-                Workspace.WaitFor(() => _api.Printing.Status == AgentStatus.Running);
-                _api.Printing.Stop(_api.Config);
-                Workspace.WaitFor(() => _api.Printing.Status == AgentStatus.Stopped);
-            }
+            Workspace.Run(_api.Printing, _api.Config, () => Workspace.WaitFor(until, seconds));
         }
 
         /// <summary>
@@ -47,7 +37,7 @@ namespace PhotoBooth.ImageProcessor.Tests
         private string[] Updates(Guid job)
         {
             var prefix = $"Print job {job}: ";
-            return _api.Output.Where(l => l != null && l.StartsWith(prefix))
+            return _api.Output.Where(l => l.StartsWith(prefix))
                 .Select(l => string.Join(", ", l.Substring(prefix.Length).Split(new[] { ", " }, StringSplitOptions.None).Take(2))).ToArray();
         }
 
@@ -77,7 +67,7 @@ namespace PhotoBooth.ImageProcessor.Tests
 
             var expected = Enumerable.Range(1, 4).SelectMany(n => new[] { $"InProgress, attempts {n - 1}", (n < 4 ? "Pending" : "Error") + $", attempts {n}" });
             Assert.Equal(expected, Updates(job.GUID).Skip(1));
-            Assert.Contains(_api.Output, l => l != null && l.StartsWith($"Print job {job.GUID}: Error") && l.Contains("(404) Not Found"));
+            Assert.Contains(_api.Output, l => l.StartsWith($"Print job {job.GUID}: Error") && l.Contains("(404) Not Found"));
         }
 
         [Fact]

@@ -45,6 +45,24 @@ namespace PhotoBooth.ImageProcessor.Tests
             return Directory.CreateDirectory(Path.Combine(Root, Guid.NewGuid().ToString("N"))).FullName;
         }
 
+        /// <summary>
+        /// Starts the agent, runs the action while it works, then stops it and waits until it has.
+        /// </summary>
+        public static void Run(AgentDetails agent, LocalConfig config, Action whileRunning)
+        {
+            agent.Start(config);
+            try
+            {
+                whileRunning();
+            }
+            finally
+            {
+                WaitFor(() => agent.Status == AgentStatus.Running);
+                agent.Stop(config);
+                WaitFor(() => agent.Status == AgentStatus.Stopped);
+            }
+        }
+
         public static string[] Files(string dir, string pattern)
         {
             return Directory.Exists(dir) ? Directory.GetFiles(dir, pattern) : new string[0];
