@@ -44,28 +44,31 @@ namespace PhotoBooth.Base
         }
         private void TransmitToParent()
         {
-            // The lists are plain Lists, so concurrent AddRange calls on the same name are not
-            // synchronised.
+            // The lists are plain Lists, so children hand over one at a time under the parent's
+            // dictionary.
             var parentDict = _parentTimer._timers;
             var list = new List<DateTime>() { Start, End };
-            if (parentDict.ContainsKey(Name))
+            lock (parentDict)
             {
-                parentDict[Name].AddRange(list);
-            }
-            else
-            {
-                parentDict.TryAdd(Name, list);
-            }
-            foreach (var kvp in _timers)
-            {
-                if (parentDict.ContainsKey(kvp.Key))
+                if (parentDict.ContainsKey(Name))
                 {
-                    parentDict[kvp.Key].AddRange(kvp.Value);
+                    parentDict[Name].AddRange(list);
                 }
                 else
                 {
-                    // The child's own lists are handed to the parent, not copied.
-                    parentDict.TryAdd(kvp.Key, kvp.Value);
+                    parentDict.TryAdd(Name, list);
+                }
+                foreach (var kvp in _timers)
+                {
+                    if (parentDict.ContainsKey(kvp.Key))
+                    {
+                        parentDict[kvp.Key].AddRange(kvp.Value);
+                    }
+                    else
+                    {
+                        // The child's own lists are handed to the parent, not copied.
+                        parentDict.TryAdd(kvp.Key, kvp.Value);
+                    }
                 }
             }
         }

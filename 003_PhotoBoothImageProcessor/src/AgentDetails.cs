@@ -50,10 +50,17 @@ namespace PhotoBooth.ImageProcessor
                         Task.Run(() =>
                         {
                             // Starting happens on a worker thread, so Start returns before the
-                            // status becomes Running.
-                            if (AttemptStart(config))
+                            // status becomes Running, or Error if starting throws.
+                            try
                             {
-                                SetStatus(AgentStatus.Running);
+                                if (AttemptStart(config))
+                                {
+                                    SetStatus(AgentStatus.Running);
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                SetStatus(AgentStatus.Error, ex.Message);
                             }
                         });
                     }
@@ -154,10 +161,8 @@ namespace PhotoBooth.ImageProcessor
                 {
                     AddQueueMessage("Attempting start now (" + DateTime.Now.ToLongTimeString() + ")");
                     IsRestarting = false;
-                    SetStatus(AgentStatus.Starting);
-                    // The restart calls AttemptStart directly, so the Starting status stays until
-                    // something else changes it.
-                    AttemptStart(_config);
+                    // The restart starts the agent as Start does, so it ends Running or Error.
+                    Start(_config);
                 };
                 _restartTimer.AutoReset = false;
                 _restartTimer.Start();
@@ -166,13 +171,18 @@ namespace PhotoBooth.ImageProcessor
 
         public void AddQueueMessage(string message)
         {
-            if (MessageQueue.Count > 99)
+            // Agents' threads and the restart timer add at once, and the logs window reads; all
+            // take the list's lock.
+            lock (MessageQueue)
             {
-                // RemoveAt(0) shifts the entire list; the cap keeps it at no more than 100
-                // entries.
-                MessageQueue.RemoveAt(0); //Keep the display to ~100 items
+                if (MessageQueue.Count > 99)
+                {
+                    // RemoveAt(0) shifts the entire list; the cap keeps it at no more than 100
+                    // entries.
+                    MessageQueue.RemoveAt(0); //Keep the display to ~100 items
+                }
+                MessageQueue.Add(message);
             }
-            MessageQueue.Add(message);
             if(_config.SaveLogs) LogFile.SaveMessageToFile(Agent, message);
         }
 

@@ -37,18 +37,20 @@ namespace PhotoBooth.ImageProcessor
 
         public static void SaveMessageToFile(AgentType type, string message)
         {
-            // Check-then-add can race; TryAdd keeps the first list if two threads add at once.
-            if (!_pendingMessages.ContainsKey(type))
-                _pendingMessages.TryAdd(type, new List<string>());
-            // List<string> is not thread-safe, and adding here takes no lock while the flush
-            // removes lists under one.
-            _pendingMessages[type].Add(message);
+            // List<string> is not thread-safe, so adding takes the lock the flush holds while it
+            // writes and removes the lists.
+            lock (_locker)
+            {
+                if (!_pendingMessages.ContainsKey(type))
+                    _pendingMessages.TryAdd(type, new List<string>());
+                _pendingMessages[type].Add(message);
+            }
         }
 
         private static void WriteMessagesToFiles(object sender, EventArgs e)
         {
-            // "hh" is a 12-hour clock, so 09:00 and 21:00 of one day write to the same folder.
-            var dirPath = Path.Combine(Directory.GetCurrentDirectory(), "logs", DateTime.Now.ToString("yyyy-MM-dd_hh"));
+            // "HH" is a 24-hour clock, so each hour of a day has its own folder.
+            var dirPath = Path.Combine(Directory.GetCurrentDirectory(), "logs", DateTime.Now.ToString("yyyy-MM-dd_HH"));
             if (!Directory.Exists(dirPath))
             {
                 Directory.CreateDirectory(dirPath);
@@ -66,9 +68,9 @@ namespace PhotoBooth.ImageProcessor
                     if (part < 1) part = 1;
                     else
                     {
-                        // GetFiles does not sort numerically, so with ten or more parts the last
-                        // entry may not be the highest-numbered part.
-                        var bytes = File.ReadAllBytes(prevFiles[part - 1]);
+                        // Parts are numbered from 1, so the highest part is the one numbered by the
+                        // count; GetFiles does not sort numerically.
+                        var bytes = File.ReadAllBytes(Path.Combine(dirPath, string.Join(".", new object[] { name, part, "txt" })));
                         if (bytes.Length > 5000) //maximum file size
                         {
                             part++;

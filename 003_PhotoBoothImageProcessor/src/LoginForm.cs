@@ -160,7 +160,8 @@ namespace PhotoBooth.ImageProcessor
                 // On any load failure, the user token's expiry is set to now and saved.
                 _config.UserTokenExpires = DateTime.UtcNow;
                 _config.Save();
-                MessageBox.Show("Error loading locations: " + ex.Message);
+                // The login box opens again so the user can sign in anew.
+                LoginFailed("Error loading locations: " + ex.Message);
 
             }
         }
@@ -179,7 +180,7 @@ namespace PhotoBooth.ImageProcessor
                 UploadAgent.ResetTemplates();
 
                 // The location choice is saved before the session request. If that request fails,
-                // the new location stays saved but Token and TokenExpires keep their old values.
+                // the new location stays saved without a session.
                 _config.Save();
 
                  try
@@ -194,7 +195,8 @@ namespace PhotoBooth.ImageProcessor
                 }
                 catch (Exception ex)
                 {
-
+                    _config.Token = null;
+                    _config.Save();
                     MessageBox.Show("Location set failed: " + ex.Message);
                 }
 

@@ -142,7 +142,7 @@ namespace PhotoBooth.ImageProcessor
                             // items that already succeeded.
                             foreach (var item in job.Items.Where(i => !i.IsComplete))
                             {
-                                if (_stopCurrent) break;
+                                if (_stopCurrent) throw new Exception("Printing cancelled");
                                 byte[] fileBytes = WebUtil.DownloadBytes(item.URL);
 
                                 using (MemoryStream ms = new MemoryStream(fileBytes))
@@ -174,10 +174,10 @@ namespace PhotoBooth.ImageProcessor
                         finally
                         {
                             job.Attempts++;
-                            // A failed job goes back to Pending until its fourth attempt, then
-                            // Error; for example Attempts 3 gives Pending and Attempts 4 gives
-                            // Error.
-                            job.Status = success ? PrintStatus.Complete : job.Attempts < 4 ? PrintStatus.Pending : PrintStatus.Error;
+                            // A job stopped by a cancellation is Cancelled. Another failed job goes
+                            // back to Pending until its fourth attempt, then Error; for example
+                            // Attempts 3 gives Pending and Attempts 4 gives Error.
+                            job.Status = success ? PrintStatus.Complete : _stopCurrent ? PrintStatus.Cancelled : job.Attempts < 4 ? PrintStatus.Pending : PrintStatus.Error;
                             job.IsComplete = success;
                             job.StatusMessage = message;
                             APIUtil.Update(token, job);
@@ -200,9 +200,11 @@ namespace PhotoBooth.ImageProcessor
 
         private void PrintHandler(object sender, PrintPageEventArgs e, Stream stream)
         {
-            var img = Image.FromStream(stream);
-            // The image is stretched to the full page bounds and its aspect ratio is not kept.
-            e.Graphics.DrawImage(img, e.PageBounds);
+            using (var img = Image.FromStream(stream))
+            {
+                // The image is stretched to the full page bounds and its aspect ratio is not kept.
+                e.Graphics.DrawImage(img, e.PageBounds);
+            }
         }
 
         public static void CancelActiveJob(LocalConfig config, AgentDetails agent)

@@ -203,10 +203,10 @@ namespace PhotoBooth.ImageProcessor
 							photo.SetLocalBytes(bytes);
 							_templates = GetTemplates(config);
 							var rt = CreateRenderedTemplates(config.Token, acct, loc, photo, config.Tags);
-							// The file is moved only when at least one template rendered. If
-							// templates exist but none rendered, the uploaded photo is deleted
-							// again and the file stays for a retry.
-							if (rt.Any())
+							// The file is moved when at least one template rendered or the
+							// location has none. If templates exist but none rendered, the
+							// uploaded photo is deleted again and the file counts as failed.
+							if (rt.Any() || !_templates.Any())
 							{
 								if (!Directory.Exists(dir))
 								{
@@ -225,6 +225,7 @@ namespace PhotoBooth.ImageProcessor
 							else if (_templates.Any())
 							{
 								APIUtil.Delete(config.Token, photo);
+								throw new Exception("No template rendered");
 							}
 						}
 						else

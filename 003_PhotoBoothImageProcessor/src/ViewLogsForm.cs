@@ -30,9 +30,12 @@ namespace PhotoBooth.ImageProcessor
         private void ViewLogsForm_Load(object sender, EventArgs e)
         {
             txtLogs.Text = "";
-            foreach(var m in _agent.MessageQueue)
+            lock (_agent.MessageQueue)
             {
-                txtLogs.AppendText(m + "\n");
+                foreach(var m in _agent.MessageQueue)
+                {
+                    txtLogs.AppendText(m + "\n");
+                }
             }
             txtLogs.ScrollToCaret();
         }

@@ -62,8 +62,8 @@ namespace PhotoBooth.Base.Tests
             Assert.Equal(new Size(1200, 800), bmp.Size);
             AssertNear(Color.Blue, bmp.GetPixel(600, 600));
             AssertNear(Color.Blue, bmp.GetPixel(1150, 30));
-            // #5bfd00 at opacity 85 (alpha 106) over the blue photo, in the band at 5%-20%.
-            AssertNear(Color.FromArgb(38, 105, 149), bmp.GetPixel(1150, 100));
+            // #5bfd00 at opacity 85 (alpha 216) over the blue photo, in the band at 5%-20%.
+            AssertNear(Color.FromArgb(77, 214, 39), bmp.GetPixel(1150, 100));
             // The logo (template photo 0) covers 10%-40% x 6%-21%, over the band.
             AssertNear(Color.Red, bmp.GetPixel(300, 100));
 
@@ -71,6 +71,7 @@ namespace PhotoBooth.Base.Tests
             Assert.Contains(">4242</div>", html);
             Assert.Contains(">" + new DateTime(2024, 1, 14).ToShortDateString() + "</div>", html);
             Assert.DoesNotContain("{{", html);
+            Assert.EndsWith("</div>" + Environment.NewLine, new QRCodeComponent { URL = "x" }.RenderHTML(TemplateComponentPosition.FullCanvas, template, info));
 
             var dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
@@ -150,6 +151,22 @@ namespace PhotoBooth.Base.Tests
                 Assert.Contains(qr, c => c.R < 60 && c.G < 60 && c.B < 60);
                 Assert.Contains(qr, c => c.R > 200 && c.G > 200 && c.B > 200);
                 Assert.DoesNotContain(qr, c => c.R > 200 && c.G < 60);
+            }
+        }
+
+        [Fact]
+        public void V2LayersTakeAFractionOpacity()
+        {
+            var template = LoadV2(
+                Layer(0, 0, 100, 100, new { LayerType = "ColorBlock", Color = "#ff0000" }),
+                Layer(0, 0, 50, 100, new { LayerType = "Image", ImageType = "Dynamic", Index = 0, Opacity = 0.5 }),
+                Layer(50, 0, 100, 100, new { LayerType = "ColorBlock", Color = "#0000ff", Opacity = 0.5 }));
+            template.DynamicImages.Add(GuestPhoto());
+
+            using (var bmp = template.Render())
+            {
+                AssertNear(Color.FromArgb(127, 0, 128), bmp.GetPixel(100, 150));
+                AssertNear(Color.FromArgb(128, 0, 127), bmp.GetPixel(300, 150));
             }
         }
 

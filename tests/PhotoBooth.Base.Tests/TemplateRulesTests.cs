@@ -20,10 +20,10 @@ namespace PhotoBooth.Base.Tests
             Assert.Equal(Color.Red.ToArgb(), LayerComponent.GetColor("Red").ToArgb());
             Assert.Equal(Color.Black.ToArgb(), LayerComponent.GetColor("#12345").ToArgb());
             Assert.Equal(Color.Black.ToArgb(), LayerComponent.GetColor("notacolour").ToArgb());
-            Assert.Equal(100, LayerComponent.GetColor("#fff", 80).A);
+            Assert.Equal(204, LayerComponent.GetColor("#fff", 80).A);
 
             var v1 = new ColorTemplateComponent();
-            Assert.Equal(Color.FromArgb(81, 0, 0, 255), v1.GetColor("Blue", 65));
+            Assert.Equal(Color.FromArgb(165, 0, 0, 255), v1.GetColor("Blue", 65));
             Assert.Equal(Color.Black.ToArgb(), v1.GetColor(null).ToArgb());
 
             Assert.Equal(0.5, new ColorBlockLayerComponent { Opacity = 0.5 }.GetOpacity());
@@ -37,6 +37,10 @@ namespace PhotoBooth.Base.Tests
             var none = new TemplateInfo { Photos = new List<Photo>() }.GetReplaceTokens(template);
             Assert.Equal("12345", none["ID"]);
             Assert.Equal("345", none["SHORT_ID"]);
+            var eastern = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
+            var now = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, eastern);
+            Assert.Contains(none["NOW_TIME"], new[] { now.AddMinutes(-1).ToShortTimeString(), now.ToShortTimeString() });
+            Assert.Contains(BaseUtil.ReplaceTextContent("{{NOW_TIME}}", template, (Photo)null), new[] { now.ToShortTimeString(), now.AddMinutes(1).ToShortTimeString() });
 
             var photo = new Photo { ID = 12345678, URL = "https://cdn.test/IMG_1.JPG", DateCreated = new DateTime(2024, 7, 1, 2, 30, 0, DateTimeKind.Utc) };
             var tokens = new TemplateInfo { Photos = new List<Photo> { photo } }.GetReplaceTokens(template);

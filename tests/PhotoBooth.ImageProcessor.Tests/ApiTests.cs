@@ -83,6 +83,30 @@ namespace PhotoBooth.ImageProcessor.Tests
         }
 
         [Fact]
+        public void LoginDialogOpensTheLoginAgainWhenTheLocationsFailToLoad()
+        {
+            var config = Workspace.NewConfig();
+            config.UserID = Guid.NewGuid();
+            config.UserToken = "expired";
+            config.UserTokenExpires = DateTime.UtcNow.AddDays(1);
+            string message = null;
+            Workspace.WhenOpen("MessageBoxForm", box =>
+            {
+                message = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                box.Close();
+            });
+            using (var form = new LoginForm(config))
+            {
+                form.Show();
+                Workspace.WaitFor(() => message != null);
+
+                Assert.StartsWith("Error loading locations: ", message);
+                Assert.True(Workspace.Find<GroupBox>(form, "loginBox").Enabled);
+                Assert.False(Workspace.Find<GroupBox>(form, "locationBox").Enabled);
+            }
+        }
+
+        [Fact]
         public void RealTimeUploadsThePhotoSavesTheRenderedTemplateAndCompletesTheFile()
         {
             File.WriteAllBytes(Path.Combine(_config.ProcessingDirectory, "IMG_1.jpg"), _photo);
@@ -101,6 +125,26 @@ namespace PhotoBooth.ImageProcessor.Tests
                 }
             });
             Assert.Contains("Uploaded file IMG_1.jpg", _api.Uploader.MessageQueue);
+        }
+
+        [Fact]
+        public void RealTimeCompletesThePhotoOfALocationWithoutTemplates()
+        {
+            var rooftop = ApiStandIn.SignIn(new Guid("b7c9355e-d0f3-4384-bfbc-a6cafe8fc9a1"));
+            var mainHall = (_config.LocationID, _config.Token);
+            (_config.LocationID, _config.Token) = (rooftop.LocationID, rooftop.Token);
+            UploadAgent.ResetTemplates();
+            try
+            {
+                File.WriteAllBytes(Path.Combine(_config.ProcessingDirectory, "IMG_4.jpg"), _photo);
+
+                Upload(UploadStrategy.RealTime, () => Workspace.WaitFor(() => Workspace.Files(Complete, "*-IMG_4.jpg").Any()));
+            }
+            finally
+            {
+                (_config.LocationID, _config.Token) = mainHall;
+                UploadAgent.ResetTemplates();
+            }
         }
 
         [Fact]

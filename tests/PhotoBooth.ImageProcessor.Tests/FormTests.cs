@@ -115,7 +115,7 @@ namespace PhotoBooth.ImageProcessor.Tests
             Assert.Equal("NotRunning", Workspace.Find<Label>(form, "lblUploadStatus").Text);
             form.Close();
 
-            var logs = Path.Combine(Workspace.Root, "logs", DateTime.Now.ToString("yyyy-MM-dd_hh"));
+            var logs = Path.Combine(Workspace.Root, "logs", DateTime.Now.ToString("yyyy-MM-dd_HH"));
             Assert.Contains(Directory.GetFiles(logs, "Move.*.txt"), f => File.ReadAllText(f).Contains("Status updated to: Stopping []"));
         }
 

@@ -171,12 +171,12 @@ namespace PhotoBooth.Base.API
 
         public APIResponse GetResponse<T>(List<T> results, bool wasSuccessful, string responseMessage = null, List<Exception> addtlExceptions = null) where T : BaseItem
         {
-            return this.GetSimpleResponse(results.Select(result => result.GetAuthorizedItem(Session.RefUser)), wasSuccessful, responseMessage, addtlExceptions);
+            return this.GetSimpleResponse(results.Select(result => result.GetAuthorizedItem(Session?.RefUser)), wasSuccessful, responseMessage, addtlExceptions);
         }
 
         public APIResponse GetResponse(BaseItem result, bool wasSuccessful, string responseMessage = null, List<Exception> addtlExceptions = null)
         {
-            return this.GetSimpleResponse(result.GetAuthorizedItem(Session.RefUser), wasSuccessful, responseMessage, addtlExceptions);
+            return this.GetSimpleResponse(result.GetAuthorizedItem(Session?.RefUser), wasSuccessful, responseMessage, addtlExceptions);
         }
 
         public APIResponse GetSimpleResponse(object result, bool wasSuccessful, string responseMessage = null, List<Exception> addtlExceptions = null)
@@ -269,7 +269,19 @@ namespace PhotoBooth.Base.API
 
         public bool AuthorizeLocation(Guid guid, bool throwIfInvalid = true)
         {
-            return true;
+            try
+            {
+                new AccountUser(new Location(guid).AccountID, SessionUser?.GUID ?? Guid.Empty);
+                return true;
+            }
+            catch
+            {
+                if (throwIfInvalid)
+                {
+                    throw;
+                }
+                return false;
+            }
         }
 
         public bool AuthorizeAccount(Guid guid, bool throwIfInvalid = true)

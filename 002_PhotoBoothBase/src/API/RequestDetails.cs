@@ -52,7 +52,7 @@ namespace PhotoBooth.Base.API
             {
                 this.Body = sr.ReadToEndAsync().Result;
             }
-            string tokenHeader = Headers.AllKeys.Contains("noe-auth") ? Headers["noe-auth"] : null;
+            string tokenHeader = Headers["noe-auth"];
             if (!string.IsNullOrEmpty(tokenHeader))
             {
                 IncomingToken = tokenHeader;
@@ -80,7 +80,7 @@ namespace PhotoBooth.Base.API
         {
             if (coll.Count > 0)
             {
-                foreach (string key in coll.Keys)
+                foreach (string key in coll.Keys.Cast<string>().Where(k => k != null))
                 {
                     string[] strs = coll.GetValues(key);
                     string value = string.Join(",", strs ?? new string[0]);

@@ -328,7 +328,7 @@ namespace PhotoBooth.Base.DB
 									// or a nullable enum.
 									if ((def != curr && (curr.GenericTypeArguments != null && !curr.GenericTypeArguments.Contains(def)) && !curr.IsEnum // if the underlying types don't match
 										)
-										&& (curr.IsGenericType && (curr.GenericTypeArguments == null || !curr.GenericTypeArguments.Any() || !curr.GenericTypeArguments.First().IsEnum)))
+										&& (!curr.IsGenericType || (curr.GenericTypeArguments == null || !curr.GenericTypeArguments.Any() || !curr.GenericTypeArguments.First().IsEnum)))
 									{
 										// get rid of anything not present in temporary return type because it is simply incompatible and when it's set it causes a fail to cast exception
 										colMappings.Remove(prop.Name);
@@ -362,15 +362,15 @@ namespace PhotoBooth.Base.DB
                                         if ((prop.PropertyType.GenericTypeArguments.Any() && prop.PropertyType.GenericTypeArguments.First().IsEnum) || prop.PropertyType.UnderlyingSystemType.IsEnum)
                                         {
                                             var callType = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType.UnderlyingSystemType;
-                                            // Enum.IsDefined throws if val is neither the enum's
-                                            // underlying type nor a string.
-                                            if (Enum.IsDefined(callType, val))
+                                            // A number of any integral type is read as the enum's
+                                            // value; a string is matched by name.
+                                            if (Enum.IsDefined(callType, val is string ? val : Enum.ToObject(callType, val)))
                                             {
                                                 prop.SetValue(iter, Enum.Parse(callType, val.ToString()));
                                             }
                                             else
                                             {
-                                                prop.SetValue(iter, default(T));
+                                                prop.SetValue(iter, Activator.CreateInstance(prop.PropertyType));
                                             }
                                         }
                                         else

@@ -451,11 +451,9 @@ namespace PhotoBooth.Base.Models
             if (_loadedProperties.Count > 0)
             {
                 var usedKeys = _loadedProperties.Keys.ToList();
-                // Keys present in both lists appear twice, so a changed field can be reported
-                // twice.
                 usedKeys.AddRange(dictSelf.Keys);
 
-                foreach (var key in usedKeys)
+                foreach (var key in usedKeys.Distinct())
                 {
                     var prettyKeyName = BaseUtil.ConvertCapLettersToWords(key);
                     var ending = "Changed";
@@ -476,8 +474,8 @@ namespace PhotoBooth.Base.Models
                         var original = _loadedProperties[key];
                         var newVal = dictSelf[key];
 
-                        // This compares object references, not values.
-                        if (original != newVal)
+                        // Compared by their JSON text, so equal values count as unchanged.
+                        if (JsonConvert.SerializeObject(original) != JsonConvert.SerializeObject(newVal))
                         {
                             checkIsDifferent = true;
                         }
@@ -518,14 +516,15 @@ namespace PhotoBooth.Base.Models
                 BaseItem propItem = itemObj as BaseItem;
                 if (propItem != null)
                 {
-                    // This marks the child as nested, so its own BaseItem children are removed
-                    // rather than expanded.
+                    // This marks the child as nested while it is read, so its own BaseItem
+                    // children are removed rather than expanded.
                     propItem._isTopItem = false;
 
                     if(_isTopItem)
                         authed[propName] = propItem.GetAuthorizedItem(user);
                     else
                         authed.Remove(propName);
+                    propItem._isTopItem = true;
 
                 }
                 else if(itemObj == null)

@@ -88,12 +88,13 @@ namespace PhotoBooth.Base.Utils
 
             var response = GetAPIResponse(authToken, "template/create-rendering", values);
             // Unlike the other calls this checks only Data, not IsValid, and returns an empty list
-            // rather than throwing when Data is null.
+            // rather than throwing when Data is null, unless the response is invalid.
             if (response.Data != null)
             {
                 var renderedTemplatess = JArray.FromObject(response.Data).ToObject<List<RenderedTemplate>>();
                 return renderedTemplatess;
             }
+            if (!response.IsValid) throw new Exception(response.Message);
             return new List<RenderedTemplate>();
         }
 
@@ -368,7 +369,8 @@ namespace PhotoBooth.Base.Utils
                 ip = (request ?? HttpContext.Current?.Request)?.ServerVariables["REMOTE_ADDR"];
             }
 
-            if (!ip.Contains(":"))
+            // Only an IPv4 address with a port has one colon; an IPv6 address is kept whole.
+            if (!ip.Contains(":") || ip.IndexOf(":") != ip.LastIndexOf(":"))
             {
                 return ip;
             }
@@ -413,7 +415,7 @@ namespace PhotoBooth.Base.Utils
                     }
                     propObj = propList;
                 }
-                else if (propObj != null)
+                else if (value != null)
                 {
                     propObj = APIUtil.GetSecureResponse(value, user);
                 }

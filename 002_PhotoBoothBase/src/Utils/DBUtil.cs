@@ -216,8 +216,7 @@ namespace PhotoBooth.Base.Utils
             var proc = procName.Contains(".") ? procName.Substring((procName.LastIndexOf(".") + 1)) : procName;
             Dictionary<string, SqlParameter> parms;
 
-            if (_sprocParameters.ContainsKey(procName)) {
-                var pCache = _sprocParameters[procName];
+            if (_sprocParameters.TryGetValue(procName, out var pCache)) {
                 var retParms = new Dictionary<string, SqlParameter>();
 
                 foreach (var p in pCache) {
@@ -237,8 +236,12 @@ namespace PhotoBooth.Base.Utils
                 foreach (DataRow row in dt.Rows) {
                     var parm = new SqlParameter() {
                         ParameterName = row["PARAMETER_NAME"].ToString(),
-                        SqlDbType = (SqlDbType)Enum.Parse(typeof(SqlDbType), row["DATA_TYPE"].ToString(), true),
                     };
+                    // A type name with no SqlDbType member, such as numeric, leaves the type to
+                    // follow the value.
+                    if (Enum.TryParse(row["DATA_TYPE"].ToString(), true, out SqlDbType dbType)) {
+                        parm.SqlDbType = dbType;
+                    }
 
                     var length = row["CHARACTER_MAXIMUM_LENGTH"];
                     // Size is set only when the length parses as an integer. A DBNull length gives

@@ -128,9 +128,8 @@ namespace PhotoBooth.Base.Utils
         {
             if (summary == null || details == null)
                 throw new Exception("Summary and details are required");
-            // Only Timer events get past this point. For every other type nothing is saved and
-            // null is returned.
-            if (type != EventType.Timer)
+            // Timer events stop here: nothing is saved and null is returned.
+            if (type == EventType.Timer)
                 return (string)null;
             string str1 = "\r\n----\r\n";
             string str2 = "[N/A]";

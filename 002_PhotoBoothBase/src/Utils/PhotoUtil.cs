@@ -61,18 +61,18 @@ namespace PhotoBooth.Base.Utils
         /// </summary>
         private void StackImages()
         {
-            Image image1 = Image.FromFile("bitmap1.png");
-            Image image2 = Image.FromFile("bitmap2.png");
-
-            var outputImage = new Bitmap(image1.Width, image1.Height);
-
-            using (Graphics canvas = Graphics.FromImage(outputImage))
+            using (Image image1 = Image.FromFile("bitmap1.png"))
+            using (Image image2 = Image.FromFile("bitmap2.png"))
+            using (var outputImage = new Bitmap(image1.Width, image1.Height))
             {
-                canvas.DrawImage(image1, new Point(0, 0));
-                canvas.DrawImage(image2, new Point(0, 0));
-            }
+                using (Graphics canvas = Graphics.FromImage(outputImage))
+                {
+                    canvas.DrawImage(image1, new Point(0, 0));
+                    canvas.DrawImage(image2, new Point(0, 0));
+                }
 
-            outputImage.Save("output.png", ImageFormat.Png);
+                outputImage.Save("output.png", ImageFormat.Png);
+            }
         }
         #endregion
         #region static Generate Image

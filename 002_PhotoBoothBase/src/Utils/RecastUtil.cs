@@ -60,9 +60,8 @@ namespace PhotoBooth.Base.Utils
                 {
 
                     {
-                        // Matching is by name only in effect: GetType() here is the type of the
-                        // PropertyInfo objects, not of the properties.
-                        var objProperty = objProperties.FirstOrDefault(p => p.Name == newObjProperty.Name && p.GetType() == newObjProperty.GetType());
+                        // Matches by name and property type.
+                        var objProperty = objProperties.FirstOrDefault(p => p.Name == newObjProperty.Name && p.PropertyType == newObjProperty.PropertyType);
 
                         try
                         {
@@ -96,8 +95,9 @@ namespace PhotoBooth.Base.Utils
                                         // Read-only properties are skipped.
                                         if (newObjProperty.SetMethod != null)
                                         {
-                                            // Lists are rebuilt item by item, so primary gets its
-                                            // own copies rather than the source's list instance.
+                                            // Lists are rebuilt item by item and arrays copied, so
+                                            // primary gets its own copies rather than the source's
+                                            // instance.
                                             if (newObjProperty.PropertyType.IsArray ||
                                                 newObjProperty.PropertyType.IsGenericType && newObjProperty.PropertyType.GetGenericTypeDefinition() == typeof(List<>))
                                             {
@@ -105,7 +105,7 @@ namespace PhotoBooth.Base.Utils
                                                 IList newList = (IList)newValue;
                                                 var listType = newObjProperty.PropertyType;
 
-                                                newValue = CopyListItems(listType, oldList, newList, ignoreHiddenFields);
+                                                newValue = listType.IsArray ? ((Array)newList).Clone() : CopyListItems(listType, oldList, newList, ignoreHiddenFields);
                                                 newObjProperty.SetValue(primary, newValue, null);
                                             }
                                             else

@@ -38,15 +38,15 @@ namespace PhotoBooth.Base.Utils
                     http.Headers.Add(kvp.Key, kvp.Value);
             }
 
+            // Both must be set before the request stream is opened.
+            http.ContentType = sendAsFormData ? "application/x-www-form-urlencoded" : "application/json";
+            http.Timeout = timeoutMS;
+
             using (var streamWriter = http.GetRequestStream())
             {
                 if (serializedObject != null)
                 {
-                    // Non-ASCII characters cannot be encoded as ASCII and become '?'.
-                    var buffer = Encoding.ASCII.GetBytes(serializedObject);
-
-                    http.ContentType = sendAsFormData ? "application/x-www-form-urlencoded" : "application/json";
-                    http.Timeout = timeoutMS;
+                    var buffer = Encoding.UTF8.GetBytes(serializedObject);
 
                     streamWriter.Write(buffer, 0, buffer.Length);
                     streamWriter.Close();
@@ -113,9 +113,10 @@ namespace PhotoBooth.Base.Utils
         public static byte[] DownloadBytes(string url)
         {
             // Reads the whole body into memory; failures throw WebException.
-            var client = new WebClient();
-
-            return client.DownloadData(url);
+            using (var client = new WebClient())
+            {
+                return client.DownloadData(url);
+            }
         }
 
         public static byte[] DownloadFileBytes(string url, out long fileSize, out Encoding encoding)

@@ -18,12 +18,19 @@ namespace PhotoBooth.Base.Models.Base
             Store,
             Reporting
         }
+        [JsonProperty]
         public bool? ViewAccess { get; private set; } =  true;
+        [JsonProperty]
         public bool? AdminAccess { get; private set; } = null;
+        [JsonProperty]
         public bool? FullAccess { get; private set; } = null;
+        [JsonProperty]
         public bool? TemplateAccess { get; private set; } = null;
+        [JsonProperty]
         public bool? UserAccess { get; private set; } = null;
+        [JsonProperty]
         public bool? StoreAccess { get; private set; } = null;
+        [JsonProperty]
         public bool? ReportingAccess { get; private set; } = null;
         public string AllPermissions { get; set; }
         public bool HasFullAccess
@@ -36,7 +43,7 @@ namespace PhotoBooth.Base.Models.Base
 
         /// <summary>
         /// AllPermissions is always null while this constructor runs, so the JSON branch is never
-        /// taken from either constructor.
+        /// taken here; the string constructor reads the flags itself.
         /// </summary>
         public UserPermissions()
         {
@@ -48,11 +55,13 @@ namespace PhotoBooth.Base.Models.Base
         }
 
         /// <summary>
-        /// Only stores the string; none of the flags are filled from it.
+        /// Stores the string and fills the flags it sets from it.
         /// </summary>
         public UserPermissions(string allPermissions) : this()
         {
             AllPermissions = allPermissions;
+            var temp = JsonConvert.DeserializeObject<UserPermissions>(AllPermissions);
+            RecastUtil.Recast(this, temp, false);
         }
 
 

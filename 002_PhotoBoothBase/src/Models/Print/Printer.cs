@@ -89,9 +89,8 @@ namespace PhotoBooth.Base.Models.Print
                 _sizes = new List<PrintSize>() { new PrintSize("4x6")};
             }
                 
-            // If RawSizes is empty and nothing was parsed, _sizes is still null here and is handed
-            // to GetDistinct as null.
-            return _sizes = PrintSize.GetDistinct(_sizes);
+            // If RawSizes is empty and nothing was parsed, the list is empty.
+            return _sizes = PrintSize.GetDistinct(_sizes ?? new List<PrintSize>());
         }
 
         /// <summary>

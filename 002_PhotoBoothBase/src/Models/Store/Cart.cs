@@ -163,9 +163,7 @@ namespace PhotoBooth.Base.Models.Store
 
             var recipList = this.EmailRecipients.ToLower().Split(';').ToList();
             var newRecips = recipients.ToLower().Split(';');
-            // Only checks against the list as it was before this call, so a repeat inside the new
-            // recipients is kept twice.
-            recipList.AddRange(newRecips.Where(e => !recipList.Contains(e)));
+            recipList.AddRange(newRecips.Where(e => !recipList.Contains(e)).Distinct());
             recipList.RemoveAll(e => string.IsNullOrEmpty(e));
             this.IsEmailed = true;
             this.EmailRecipients = string.Join(";", recipList);
@@ -185,8 +183,7 @@ namespace PhotoBooth.Base.Models.Store
             }
             if (completedOnly == true)
             {
-                // Filters on the column name "IsCompleted" while the property is named IsComplete.
-                searches.Add(new ColumnSearch("IsCompleted", true, DataMatchType.ExactMatch));
+                searches.Add(new ColumnSearch("IsComplete", true, DataMatchType.ExactMatch));
             }
             // Newest first by modification date, limited to maxCount results.
             var q = BaseItem.GetList<Cart>(searches, "DateModified", "DESC", maxCount);

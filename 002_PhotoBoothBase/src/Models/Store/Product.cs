@@ -80,17 +80,19 @@ namespace PhotoBooth.Base.Models.Store
         #region PreSave & PostLoad
 
         /// <summary>
-        /// Discounts go to RawDiscounts on save and come back on load; a null RawDiscounts sets
-        /// Discounts to null.
+        /// Discounts go to RawDiscounts and PrintConfig to RawPrintConfig on save, and come back on
+        /// load; a null RawDiscounts sets Discounts to null.
         /// </summary>
         public override void PreSave()
         {
             RawDiscounts = JsonConvert.SerializeObject(Discounts);
+            RawPrintConfig = JsonConvert.SerializeObject(PrintConfig);
         }
 
         public override void PostLoad()
         {
             Discounts = JsonConvert.DeserializeObject<List<Discount>>(RawDiscounts);
+            PrintConfig = RawPrintConfig == null ? null : JsonConvert.DeserializeObject<PrintConfig>(RawPrintConfig);
         }
 
         #endregion

@@ -5,7 +5,7 @@ namespace PhotoBooth.Base.Models.Template
 {
     /// <summary>
     /// A filled rectangle in one colour, drawn into the layer's box. The Opacity property affects
-    /// the bitmap and the HTML output by different rules.
+    /// the bitmap and the HTML output alike, read through GetOpacity.
     /// </summary>
     public class ColorTemplateComponent : TemplateComponent
     {
@@ -28,7 +28,7 @@ namespace PhotoBooth.Base.Models.Template
         {
             // An invalid colour string falls back to black. An Opacity other than 100 becomes the
             // alpha value.
-            var color = GetColor(Color, Opacity);
+            var color = GetColor(Color, GetOpacity() * 100);
             var rect = GetRectangle(position, masterTemplate.Canvas);
             var br = GetBrush(color);
             graphics.FillRectangle(br, rect);

@@ -20,6 +20,7 @@ namespace PhotoBooth.Base.Models.Template
 	public class PhotoTemplate : BaseItem, IAccountOwned, ILocationOptional, ITemplate
 	{
 		private Bitmap _renderedImage;
+		private TemplateInfo _renderedInfo;
 		
 		public TemplateVersion Version => TemplateVersion.V1;
 
@@ -109,14 +110,14 @@ namespace PhotoBooth.Base.Models.Template
 		{
 			// The result is cached, and SaveFile reuses it, so render again after changing the
 			// canvas or info.
+			_renderedInfo = info;
 			return _renderedImage = Canvas.Render(this, info);
 		}
 
 		public string SaveFile(string rootPath, TemplateInfo info)
 		{
-			// Renders only when nothing is cached, so a file may hold an image rendered earlier
-			// with a different info.
-			if (_renderedImage == null)
+			// Renders only when nothing is cached for this info.
+			if (_renderedImage == null || _renderedInfo != info)
 			{
 				RenderImage(info);
 			}

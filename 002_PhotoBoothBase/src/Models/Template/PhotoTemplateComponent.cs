@@ -45,31 +45,33 @@ namespace PhotoBooth.Base.Models.Template
             var currentPhoto = info.GetCurrentPhoto(masterTemplate, Lookup);
             // The image is decoded from bytes, so the photo must already have its bytes available.
             var imgBytes = currentPhoto.GetBytes();
-            Image photo;
+            // The stream stays open while the image is drawn, as GDI+ reads from it.
             using (var ms = new MemoryStream(imgBytes))
+            using (var photo = Image.FromStream(ms))
             {
-                photo = Image.FromStream(ms);
-            }
-            // DrawImage stretches the image to this box without keeping aspect ratio, whereas the
-            // HTML preview uses background-size:contain.
-            var box = GetRectangle(position, canvas);
-            if (Opacity != 100)
-            {
-                ColorMatrix colorMatrix = new ColorMatrix();
-                // Matrix33 scales each pixel's alpha. For example, Opacity 15 gives 0.15.
-                colorMatrix.Matrix33 = (float)Opacity / 100;
+                // DrawImage stretches the image to this box without keeping aspect ratio, whereas the
+                // HTML preview uses background-size:contain.
+                var box = GetRectangle(position, canvas);
+                if (Opacity != 100)
+                {
+                    ColorMatrix colorMatrix = new ColorMatrix();
+                    // Matrix33 scales each pixel's alpha. For example, Opacity 15 or 0.15 gives 0.15.
+                    colorMatrix.Matrix33 = (float)GetOpacity();
 
-                ImageAttributes imageAttributes = new ImageAttributes();
-                imageAttributes.SetColorMatrix(colorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+                    using (ImageAttributes imageAttributes = new ImageAttributes())
+                    {
+                        imageAttributes.SetColorMatrix(colorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
-                graphics.DrawImage(photo, 
-                    box, 
-                    0, 0, photo.Width, photo.Height, GraphicsUnit.Pixel, 
-                    imageAttributes);
-            }
-            else
-            {
-                graphics.DrawImage(photo, box);
+                        graphics.DrawImage(photo, 
+                            box, 
+                            0, 0, photo.Width, photo.Height, GraphicsUnit.Pixel, 
+                            imageAttributes);
+                    }
+                }
+                else
+                {
+                    graphics.DrawImage(photo, box);
+                }
             }
             graphics.Flush();
         }

@@ -23,26 +23,33 @@ namespace PhotoBooth.Base.Models.Template
         public override void Render(Graphics graphics, TemplateComponentPosition position, PhotoTemplate masterTemplate, TemplateInfo info)
         {
             var canvas = masterTemplate.Canvas;
-            var code = GetQRCode(masterTemplate, info);
             var rect = GetRectangle(position, canvas);
             // GetGraphic(20) uses 20 pixels per module, and the bitmap is then scaled into rect.
-            graphics.DrawImage(code.GetGraphic(20), rect);
+            using (var code = GetQRCode(masterTemplate, info))
+            using (var bitmap = code.GetGraphic(20))
+            {
+                graphics.DrawImage(bitmap, rect);
+            }
             graphics.Flush();
         }
 
         public override string RenderHTML(TemplateComponentPosition position, PhotoTemplate masterTemplate, TemplateInfo info)
         {
-            var img = GetQRCode(masterTemplate, info).GetGraphic(20);
             StringBuilder sb = new StringBuilder();
-            MemoryStream ms = new MemoryStream();
-
-            // Convert Image to byte[]
-            img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-            string b64 = System.Convert.ToBase64String(ms.ToArray());
+            string b64;
+            using (var code = GetQRCode(masterTemplate, info))
+            using (var img = code.GetGraphic(20))
+            using (MemoryStream ms = new MemoryStream())
+            {
+                // Convert Image to byte[]
+                img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                b64 = System.Convert.ToBase64String(ms.ToArray());
+            }
             // Gives "data:image/png;base64,..." so the code embeds inline in the style.
             string imageurl = String.Format("data:image/{1};base64,{0}", b64, "png");
 
             sb.AppendFormat("<div style='width:{0}%;height:{1}%;opacity:{2};position:absolute;left:{3}%;top:{4}%;background-image:url({5});background-repeat:no-repeat;background-size:contain;'>", GetWidthPct(position), GetHeightPct(position), GetOpacity(), GetLeftPct(position), GetTopPct(position), imageurl);
+            sb.AppendLine("</div>");
             return sb.ToString();
         }
 
@@ -53,10 +60,13 @@ namespace PhotoBooth.Base.Models.Template
         protected QRCoder.QRCode GetQRCode(PhotoTemplate masterTemplate, TemplateInfo info)
         {
             string code = GetText(masterTemplate, info);
-            var qrGenerator = new QRCodeGenerator();
-            var qrCodeData = qrGenerator.CreateQrCode(code, QRCodeGenerator.ECCLevel.Q);
-            var qrCode = new QRCoder.QRCode(qrCodeData);
-            return qrCode;
+            // The code owns its data and disposes it with itself.
+            using (var qrGenerator = new QRCodeGenerator())
+            {
+                var qrCodeData = qrGenerator.CreateQrCode(code, QRCodeGenerator.ECCLevel.Q);
+                var qrCode = new QRCoder.QRCode(qrCodeData);
+                return qrCode;
+            }
         }
 
         protected string GetText(PhotoTemplate masterTemplate, TemplateInfo info)

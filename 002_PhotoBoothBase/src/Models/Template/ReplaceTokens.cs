@@ -12,11 +12,11 @@ namespace PhotoBooth.Base.Models.Template
         #region Helper Methods
 
         /// <summary>
-        /// Current time in UTC; unlike the photo tokens it is not converted to Eastern.
+        /// Current time in Eastern, like the photo tokens.
         /// </summary>
         static DateTime GetNow()
         {
-            return DateTime.UtcNow;
+            return GetEST(DateTime.UtcNow).Value;
         }
 
         /// <summary>
@@ -53,8 +53,8 @@ namespace PhotoBooth.Base.Models.Template
         #region All tokens
 
         /// <summary>
-        /// The cache check has no lock, so concurrent first calls can race to fill it; duplicate
-        /// Token strings throw.
+        /// The cache check has no lock, so concurrent first calls may each fill a dictionary; only
+        /// a full one is published. Duplicate Token strings throw.
         /// </summary>
         public static Dictionary<string, ReplaceToken> GetAllTokens()
         {
@@ -63,14 +63,14 @@ namespace PhotoBooth.Base.Models.Template
             if (_allTokens != null) { return _allTokens; }
 
             FieldInfo[] fields = typeof(ReplaceTokens).GetFields(BindingFlags.Static | BindingFlags.Public);
-            _allTokens = new Dictionary<string, ReplaceToken>();
+            var allTokens = new Dictionary<string, ReplaceToken>();
             var tokens = fields.Where(f => f.FieldType == typeof(ReplaceToken));
             foreach (var tf in tokens)
             {
                 var t = (ReplaceToken)tf.GetValue(null);
-                _allTokens.Add(t.Token, t);
+                allTokens.Add(t.Token, t);
             }
-            return _allTokens;
+            return _allTokens = allTokens;
         }
 
         #endregion

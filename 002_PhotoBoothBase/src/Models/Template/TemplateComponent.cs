@@ -131,9 +131,9 @@ namespace PhotoBooth.Base.Models.Template
             }
             if (opacity != 100)
             {
-                // Alpha here is opacity times 1.25 truncated. For example, 80 gives 100 and 65
-                // gives 81. FromArgb throws when the result is outside 0 to 255.
-                return System.Drawing.Color.FromArgb((int)(opacity * 1.25), clr.R, clr.G, clr.B);
+                // Alpha here is opacity times 2.55 truncated. For example, 80 gives 204 and 65
+                // gives 165. FromArgb throws when the result is outside 0 to 255.
+                return System.Drawing.Color.FromArgb((int)(opacity * 2.55), clr.R, clr.G, clr.B);
             }
             else
             {

@@ -51,9 +51,11 @@ namespace PhotoBooth.Base.Models.Template
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             JObject item = JObject.Load(reader);
-            // A missing or unknown ComponentType leaves ct at the enum default, which may match a
-            // case rather than reach the throw.
-            Enum.TryParse<TemplateComponentType>(item["ComponentType"]?.ToString(), out TemplateComponentType ct);
+            // A missing or unknown ComponentType throws.
+            if (!Enum.TryParse<TemplateComponentType>(item["ComponentType"]?.ToString(), out TemplateComponentType ct))
+            {
+                throw new Exception("Unknown ComponentType");
+            }
             switch (ct)
             {
                 case TemplateComponentType.ColorBlock:

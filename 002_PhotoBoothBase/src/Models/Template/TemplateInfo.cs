@@ -79,14 +79,15 @@ namespace PhotoBooth.Base.Models.Template
             TimeZoneInfo easternZone = TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time");
             createdOn = TimeZoneInfo.ConvertTimeFromUtc(createdOn.ToUniversalTime(), easternZone);
             takenOn = TimeZoneInfo.ConvertTimeFromUtc(takenOn.ToUniversalTime(), easternZone);
+            var now = TimeZoneInfo.ConvertTimeFromUtc(System.DateTime.UtcNow, easternZone);
 
             // 12345 stands in when there is no photo, which gives SHORT_ID "345".
             string fullID = photo?.ID.ToString() ?? "12345";
 
             return new Dictionary<string, object>
             {
-                { "NOW_DATE", System.DateTime.UtcNow.ToShortDateString() },
-                { "NOW_TIME", System.DateTime.UtcNow.ToShortTimeString() },
+                { "NOW_DATE", now.ToShortDateString() },
+                { "NOW_TIME", now.ToShortTimeString() },
                 { "CREATED_DATE", createdOn.ToShortDateString() },
                 { "CREATED_TIME", createdOn.ToShortTimeString() },
                 { "TAKEN_DATE", takenOn.ToShortDateString() },

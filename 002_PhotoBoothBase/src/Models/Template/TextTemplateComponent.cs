@@ -41,14 +41,16 @@ namespace PhotoBooth.Base.Models.Template
         {
             var canvas = masterTemplate.Canvas;
             // The colour and opacity follow the same rules as colour blocks: invalid colours
-            // become black and alpha is Opacity * 1.25.
-            var color = GetColor(Color, Opacity);
+            // become black and alpha is GetOpacity() * 255.
+            var color = GetColor(Color, GetOpacity() * 100);
             var rect = GetRectangle(position, canvas);
-            var br = GetBrush(color);
-            var font = GetFont(FontFamily, canvas, FontSizePct);
             // Text is laid out inside the pixel rectangle. A fresh font and brush are created on
-            // every render.
-            graphics.DrawString(GetText(masterTemplate, info), font, br, rect);
+            // every render, and disposed after it.
+            using (var br = GetBrush(color))
+            using (var font = GetFont(FontFamily, canvas, FontSizePct))
+            {
+                graphics.DrawString(GetText(masterTemplate, info), font, br, rect);
+            }
             graphics.Flush();
         }
 

@@ -14,7 +14,7 @@ namespace PhotoBooth.Base.Models.Template.V2
         /// </summary>
         public override void Render(Graphics graphics, FileTemplate template, LayerPosition position)
         {
-            Color color = GetColor(Color, Opacity);
+            Color color = GetColor(Color, GetOpacity() * 100);
             Rectangle rect = GetRectangle(position, template);
             Brush brush = GetBrush(color);
             DrawAngledRectangle(graphics, rect, brush, position.Angle);

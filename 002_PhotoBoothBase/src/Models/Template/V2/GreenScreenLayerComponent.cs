@@ -52,23 +52,23 @@ namespace PhotoBooth.Base.Models.Template.V2
         public override void Render(Bitmap image, Graphics graphics, FileTemplate template, LayerPosition position)
         {
             Rectangle rect = GetRectangle(position, template);
-            Image img;
 
+            // The stream stays open while the mask is drawn, as GDI+ reads from it.
             using (var stream = new MemoryStream(MaskPhoto.GetBytes()))
+            using (Image img = Image.FromStream(stream))
             {
-                img = Image.FromStream(stream);
+                // The chroma key runs on the guest photo passed in as image, not on the backdrop.
+                var kImage = new KalikoImage(image);
+                var filter = new ChromaKeyFilter(GreenColor);
+                filter.ApplyChromaKey(kImage);
+                using (Bitmap bitmap = kImage.GetAsBitmap())
+                {
+                    // The backdrop is drawn first and unrotated so the keyed photo lands on top of
+                    // it at the layer's angle.
+                    DrawAngledImage(graphics, img, rect, 0.0F);
+                    DrawAngledImage(graphics, bitmap, rect, position.Angle);
+                }
             }
-
-            // The chroma key runs on the guest photo passed in as image, not on the backdrop.
-            var kImage = new KalikoImage(image);
-            var filter = new ChromaKeyFilter(GreenColor);
-            filter.ApplyChromaKey(kImage);
-            Bitmap bitmap = kImage.GetAsBitmap();
-
-            // The backdrop is drawn first and unrotated so the keyed photo lands on top of it at
-            // the layer's angle.
-            DrawAngledImage(graphics, img, rect, 0.0F);
-            DrawAngledImage(graphics, bitmap, rect, position.Angle);
         }
     }
 }

@@ -41,15 +41,13 @@ namespace PhotoBooth.Base.Models.Template.V2
                     break;
             }
 
-            Image image;
-            // The stream is disposed right after loading.
+            // The stream stays open while the image is drawn, as GDI+ reads from it.
             using (MemoryStream ms = new MemoryStream(photo.GetBytes()))
+            using (Image image = Image.FromStream(ms))
             {
-                image = Image.FromStream(ms);
+                Rectangle rect = GetRectangle(position, template);
+                DrawAngledImage(graphics, image, rect, position.Angle);
             }
-            
-            Rectangle rect = GetRectangle(position, template);
-            DrawAngledImage(graphics, image, rect, position.Angle);
             graphics.Flush();
         }
     }

@@ -128,15 +128,17 @@ namespace PhotoBooth.Base.Models.Template.V2
             {
                 m.RotateAt(angle, new PointF(r.Left + (r.Width / 2), r.Top + (r.Height / 2)));
                 g.Transform = m;
-                // At 100 the image draws unchanged; otherwise alpha is scaled by Opacity/100, so
-                // only the percent scale works here, unlike GetOpacity.
+                // At 100 the image draws unchanged; otherwise alpha is scaled by GetOpacity, so
+                // 50 and 0.5 both give half.
                 if (Opacity != 100)
                 {
                     ColorMatrix colorMatrix = new ColorMatrix();
-                    colorMatrix.Matrix33 = (float)Opacity / 100;
-                    ImageAttributes imgAttribute = new ImageAttributes();
-                    imgAttribute.SetColorMatrix(colorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-                    g.DrawImage(img, r, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, imgAttribute);
+                    colorMatrix.Matrix33 = (float)GetOpacity();
+                    using (ImageAttributes imgAttribute = new ImageAttributes())
+                    {
+                        imgAttribute.SetColorMatrix(colorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+                        g.DrawImage(img, r, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, imgAttribute);
+                    }
                 }
                 else
                 {
@@ -167,9 +169,8 @@ namespace PhotoBooth.Base.Models.Template.V2
 
             if (opacity != 100)
             {
-                // Alpha is opacity × 1.25, e.g. 50 gives 62; opacity over 204 makes alpha above
-                // 255 and FromArgb throws.
-                return Color.FromArgb((int)(opacity * 1.25), definedColor.R , definedColor.G, definedColor.B);
+                // Alpha is opacity × 2.55, e.g. 50 gives 127.
+                return Color.FromArgb((int)(opacity * 2.55), definedColor.R , definedColor.G, definedColor.B);
             }
             
             return definedColor;
@@ -214,9 +215,11 @@ namespace PhotoBooth.Base.Models.Template.V2
             JsonSerializer serializer)
         {
             JObject jObject = JObject.Load(reader);
-            // A missing or unknown LayerType leaves the default enum value, so the switch may
-            // still pick a type; anything outside the listed cases throws.
-            Enum.TryParse(jObject["LayerType"]?.ToString(), out LayerType type);
+            // A missing or unknown LayerType throws, as does anything outside the listed cases.
+            if (!Enum.TryParse(jObject["LayerType"]?.ToString(), out LayerType type))
+            {
+                throw new Exception("Unknown LayerType");
+            }
 
             switch (type)
             {
