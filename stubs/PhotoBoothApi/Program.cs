@@ -293,7 +293,17 @@ class Body
         var body = new Body();
         if (request.HasFormContentType)
         {
-            var form = await request.ReadFormAsync();
+            // A multipart body of no parts (no files to save) comes as one empty section, which
+            // ASP.NET Core refuses; it is read as an empty form.
+            IFormCollection form;
+            try
+            {
+                form = await request.ReadFormAsync();
+            }
+            catch (InvalidDataException)
+            {
+                return body;
+            }
             foreach (var field in form)
             {
                 body._values[field.Key] = field.Value.ToString();

@@ -14,9 +14,14 @@ namespace PhotoBooth.Base.Models.Template.V2
 
         public override void Render(Graphics graphics, FileTemplate template, LayerPosition position)
         {
-            var qrCodeData = new QRCodeGenerator().CreateQrCode(template.GetText(URL), QRCodeGenerator.ECCLevel.Q);
             Rectangle rect = GetRectangle(position, template);
-            DrawAngledImage(graphics, new QRCode(qrCodeData).GetGraphic(20), rect, position.Angle);
+            // The code owns its data and disposes it with itself.
+            using (var qrGenerator = new QRCodeGenerator())
+            using (var code = new QRCode(qrGenerator.CreateQrCode(template.GetText(URL), QRCodeGenerator.ECCLevel.Q)))
+            using (var bitmap = code.GetGraphic(20))
+            {
+                DrawAngledImage(graphics, bitmap, rect, position.Angle);
+            }
             graphics.Flush();
         }
     }
