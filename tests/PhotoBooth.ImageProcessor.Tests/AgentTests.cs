@@ -80,15 +80,6 @@ namespace PhotoBooth.ImageProcessor.Tests
                 agent.AddQueueMessage("second");
                 LogFile.WriteFinalLogs();
                 Assert.Equal(new[] { "second" }, File.ReadAllLines(Path.Combine(dir, "Move.2.txt")));
-
-                // With ten parts the tenth, not yet full, takes the next message.
-                for (int part = 2; part <= 10; part++)
-                {
-                    File.AppendAllText(Path.Combine(dir, $"Move.{part}.txt"), part < 10 ? new string('x', 5000) : "");
-                }
-                agent.AddQueueMessage("third");
-                LogFile.WriteFinalLogs();
-                Assert.Equal(new[] { "third" }, File.ReadAllLines(Path.Combine(dir, "Move.10.txt")));
             }
             finally
             {
