@@ -222,7 +222,7 @@ namespace PhotoBooth.ImageProcessor
 								result = true;
 								AddQueueMessage("Uploaded file {0}", fName);
 							}
-							else if (_templates.Any())
+							else
 							{
 								APIUtil.Delete(config.Token, photo);
 								throw new Exception("No template rendered");

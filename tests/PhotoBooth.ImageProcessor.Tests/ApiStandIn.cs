@@ -26,6 +26,7 @@ namespace PhotoBooth.ImageProcessor.Tests
         public const string Email = "staff@booth.example";
         public const string Password = "booth-pass";
         public static readonly Guid MainHall = new Guid("44f1bd05-d126-48e2-87c0-9388c192a226");
+        public static readonly Guid Rooftop = new Guid("b7c9355e-d0f3-4384-bfbc-a6cafe8fc9a1");
 
         public readonly DateTime Started = DateTime.Now;
         public readonly string FilesDir = Workspace.NewFolder();

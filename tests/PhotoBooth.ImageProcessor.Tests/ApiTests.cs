@@ -44,24 +44,33 @@ namespace PhotoBooth.ImageProcessor.Tests
             Workspace.Run(_api.Uploader, _config, whileRunning);
         }
 
+        /// <summary>
+        /// Closes the next message box; the result gives its text once it has shown.
+        /// </summary>
+        private static Func<string> NextMessage()
+        {
+            string message = null;
+            // Mono's message box keeps its text in this field.
+            Workspace.WhenOpen("MessageBoxForm", box =>
+            {
+                message = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                box.Close();
+            });
+            return () => message;
+        }
+
         [Fact]
         public void LoginDialogSavesBothSessionsAndAWrongPasswordLeavesItSignedOut()
         {
             var config = Workspace.NewConfig();
-            string message = null;
             using (var form = new LoginForm(config))
             {
                 form.Show();
                 Workspace.Find<TextBox>(form, "email").Text = ApiStandIn.Email;
                 Workspace.Find<TextBox>(form, "password").Text = "wrong";
-                // Mono's message box keeps its text in this field.
-                Workspace.WhenOpen("MessageBoxForm", box =>
-                {
-                    message = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                    box.Close();
-                });
+                var message = NextMessage();
                 Workspace.Find<Button>(form, "login").PerformClick();
-                Assert.Equal("Login failed:Invalid email or password", message);
+                Assert.Equal("Login failed:Invalid email or password", message());
                 Assert.False(LocalConfig.Load().UserLoggedIn);
 
                 Workspace.Find<TextBox>(form, "password").Text = ApiStandIn.Password;
@@ -89,18 +98,13 @@ namespace PhotoBooth.ImageProcessor.Tests
             config.UserID = Guid.NewGuid();
             config.UserToken = "expired";
             config.UserTokenExpires = DateTime.UtcNow.AddDays(1);
-            string message = null;
-            Workspace.WhenOpen("MessageBoxForm", box =>
-            {
-                message = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                box.Close();
-            });
+            var message = NextMessage();
             using (var form = new LoginForm(config))
             {
                 form.Show();
-                Workspace.WaitFor(() => message != null);
+                Workspace.WaitFor(() => message() != null);
 
-                Assert.StartsWith("Error loading locations: ", message);
+                Assert.StartsWith("Error loading locations: ", message());
                 Assert.True(Workspace.Find<GroupBox>(form, "loginBox").Enabled);
                 Assert.False(Workspace.Find<GroupBox>(form, "locationBox").Enabled);
             }
@@ -130,7 +134,7 @@ namespace PhotoBooth.ImageProcessor.Tests
         [Fact]
         public void RealTimeCompletesThePhotoOfALocationWithoutTemplates()
         {
-            var rooftop = ApiStandIn.SignIn(new Guid("b7c9355e-d0f3-4384-bfbc-a6cafe8fc9a1"));
+            var rooftop = ApiStandIn.SignIn(ApiStandIn.Rooftop);
             var mainHall = (_config.LocationID, _config.Token);
             (_config.LocationID, _config.Token) = (rooftop.LocationID, rooftop.Token);
             UploadAgent.ResetTemplates();

@@ -16,7 +16,6 @@ namespace PhotoBooth.ImageProcessor.Tests
     {
         private static readonly Guid SampleJob = new Guid("0c3050e1-c906-4ce5-a051-64bdefa7d50c");
         private static readonly Guid BoothPdf = new Guid("34d4bc65-6807-405d-8d95-ce13b47dbe40");
-        private static readonly Guid Rooftop = new Guid("b7c9355e-d0f3-4384-bfbc-a6cafe8fc9a1");
         private static readonly string Pdfs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
 
         private readonly ApiStandIn _api;
@@ -73,7 +72,7 @@ namespace PhotoBooth.ImageProcessor.Tests
         [Fact]
         public void ALocationWhosePrintersAreNoneOfTheInstalledOnesGivesAnError()
         {
-            var config = ApiStandIn.SignIn(Rooftop);
+            var config = ApiStandIn.SignIn(ApiStandIn.Rooftop);
             var agent = new PrintAgent(config) { DoRun = true };
 
             agent.Start(config);

@@ -269,10 +269,10 @@ namespace PhotoBooth.Base.API
 
         public bool AuthorizeLocation(Guid guid, bool throwIfInvalid = true)
         {
+            // A location the session user may see is one of an account the user may see.
             try
             {
-                new AccountUser(new Location(guid).AccountID, SessionUser?.GUID ?? Guid.Empty);
-                return true;
+                return AuthorizeAccount(new Location(guid).AccountID, throwIfInvalid);
             }
             catch
             {
