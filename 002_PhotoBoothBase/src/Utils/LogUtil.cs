@@ -50,7 +50,7 @@ namespace PhotoBooth.Base.Utils
                     stringBuilder.AppendLine("<br/>");
                 }
                 LogUtil._emailExceptions.Clear();
-                LogUtil._emailSender = (ExecutionDelay)null;
+                LogUtil._emailSender = null;
             }
             return false;
         }
@@ -64,7 +64,7 @@ namespace PhotoBooth.Base.Utils
           EventType type,
           Guid? contextGUID = null)
         {
-            return LogUtil.Log(summary, details, (Models.Base.APISession)null, type, contextGUID);
+            return LogUtil.Log(summary, details, null, type, contextGUID);
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace PhotoBooth.Base.Utils
           EventType type,
           Guid? contextGUID = null)
         {
-            return LogUtil.Log(summary, details, session, (BaseItem)null, type, contextGUID);
+            return LogUtil.Log(summary, details, session, null, type, contextGUID);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace PhotoBooth.Base.Utils
         {
             T instance = Activator.CreateInstance<T>();
             instance.GUID = refBaseItemGUID;
-            return LogUtil.Log(summary, details, session, (BaseItem)instance, type, contextGUID);
+            return LogUtil.Log(summary, details, session, instance, type, contextGUID);
         }
 
         /// <summary>
@@ -130,26 +130,25 @@ namespace PhotoBooth.Base.Utils
                 throw new Exception("Summary and details are required");
             // Timer events stop here: nothing is saved and null is returned.
             if (type == EventType.Timer)
-                return (string)null;
-            string str1 = "\r\n----\r\n";
-            string str2 = "[N/A]";
+                return null;
+            string separator = "\r\n----\r\n";
+            string notApplicable = "[N/A]";
             // A missing session or IP is shown as "[N/A]".
-            string str3 = session == null ? str2 : "<" + session.ObjectGUID.ToString() + "> from IP: " + (session.IPAddress ?? str2);
-            string str4 = contextGUID.HasValue ? contextGUID.ToString() : str2;
-            string str5 = refBaseItem != null ? "<" + refBaseItem.Type + "> with GUID: " + refBaseItem.GUID.ToString() : str2;
+            string userText = session == null ? notApplicable : "<" + session.ObjectGUID.ToString() + "> from IP: " + (session.IPAddress ?? notApplicable);
+            string contextText = contextGUID.HasValue ? contextGUID.ToString() : notApplicable;
+            string baseItemText = refBaseItem != null ? "<" + refBaseItem.Type + "> with GUID: " + refBaseItem.GUID.ToString() : notApplicable;
             // Placeholder order differs from argument order: {0} separator, {1} summary, {2}
             // details, {3} user, {4} base item, {5} type, {6} context.
-            string str6 = string.Format("Event: {5}{0}Context: {6}{0}Summary: {1}{0}User:\r\n{3}{0}BaseItem: {4}\r\n{0}Details:\r\n{2}{0}", (object)str1, (object)summary, (object)details, (object)str3, (object)str5, (object)type, (object)str4);
-            Guid? nullable1 = new Guid?();
-            Models.Base.User user = (Models.Base.User)null;
+            string logText = string.Format("Event: {5}{0}Context: {6}{0}Summary: {1}{0}User:\r\n{3}{0}BaseItem: {4}\r\n{0}Details:\r\n{2}{0}", separator, summary, details, userText, baseItemText, type, contextText);
+            Guid? userGUID = null;
+            Models.Base.User user = null;
             // A session with an empty GUID is treated as anonymous: no UserGUID is stored and no
             // user is passed to Save.
             if (session != null && session.ObjectGUID != Guid.Empty)
             {
-                nullable1 = new Guid?(session.ObjectGUID);
+                userGUID = session.ObjectGUID;
                 user = session.RefUser;
             }
-            Guid? nullable2 = refBaseItem?.GUID;
             EventLog eventLog = new EventLog()
             {
                 IPAddress = session?.IPAddress,
@@ -157,15 +156,15 @@ namespace PhotoBooth.Base.Utils
                 Details = details,
                 Summary = summary,
                 EventType = type,
-                ReferenceGUID = nullable2,
-                UserGUID = nullable1
+                ReferenceGUID = refBaseItem?.GUID,
+                UserGUID = userGUID
             };
             eventLog.Save(user);
             // Only CriticalError entries are queued for the digest, and only after the record is
             // saved.
             if (type == EventType.CriticalError)
                 LogUtil.NotifyAdmin(eventLog);
-            return str6;
+            return logText;
         }
 
         /// <summary>
@@ -174,7 +173,7 @@ namespace PhotoBooth.Base.Utils
         /// </summary>
         public static string LogException(string summary, EventType type, Guid? contextGUID = null)
         {
-            return LogUtil.LogException(new Exception(summary), (Models.Base.APISession)null, type, contextGUID);
+            return LogUtil.LogException(new Exception(summary), null, type, contextGUID);
         }
 
         public static string LogException(
@@ -182,7 +181,7 @@ namespace PhotoBooth.Base.Utils
           EventType type,
           Guid? contextGUID = null)
         {
-            return LogUtil.LogException(ex, (Models.Base.APISession)null, type, contextGUID);
+            return LogUtil.LogException(ex, null, type, contextGUID);
         }
 
         public static string LogException(
@@ -206,7 +205,7 @@ namespace PhotoBooth.Base.Utils
           EventType type,
           Guid? contextGUID = null)
         {
-            return LogUtil.LogException(ex, session, (BaseItem)null, type, contextGUID);
+            return LogUtil.LogException(ex, session, null, type, contextGUID);
         }
 
         public static string LogException<T>(
@@ -219,7 +218,8 @@ namespace PhotoBooth.Base.Utils
         {
             T instance = Activator.CreateInstance<T>();
             instance.GUID = refBaseItemGUID;
-            return LogUtil.LogException(ex, session, (BaseItem)instance, type, contextGUID);
+            return LogUtil.LogException(ex, session, instance, type, contextGUID);
+
         }
 
         /// <summary>
