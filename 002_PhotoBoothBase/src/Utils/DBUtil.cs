@@ -316,10 +316,11 @@ namespace PhotoBooth.Base.Utils
             var idType = idParm.DbType == DbType.Guid ? "GUID" : "ID";
             var sprocGetById = $"{name}GetBy{idType}";
 
-            var accts = db.GetResultList<T>(sprocGetById, new List<SqlParameter> { idParm });
+            var results = db.GetResultList<T>(sprocGetById, new List<SqlParameter> { idParm });
 
-            if (accts.Any()) {
-                element = accts.First();
+            if (results.Any()) {
+                element = results.First();
+
                 return true;
             }
 

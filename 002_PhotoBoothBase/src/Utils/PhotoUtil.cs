@@ -101,14 +101,14 @@ namespace PhotoBooth.Base.Utils
             var finalHeight = GetFinalHeight(productHeight, baseImage, imageRatio, options);
             var resized = GetResizedImage(baseImage, finalWidth, finalHeight, options);
 
-            var newImgage = new Bitmap(productWidth, productHeight);
+            var newImage = new Bitmap(productWidth, productHeight);
 
-            using (Graphics canvas = Graphics.FromImage(newImgage))
+            using (Graphics canvas = Graphics.FromImage(newImage))
             {
 
                 canvas.DrawImage(resized, new PointF(0, 0));
             }
-            return newImgage;
+            return newImage;
 
 
         }

@@ -137,48 +137,49 @@ namespace PhotoBooth.Base.Utils
         /// <summary>
         /// Copies the items from one list to another
         /// </summary>
-        /// <param name="list1"></param>
-        /// <param name="list2"></param>
+        /// <param name="oldList"></param>
+        /// <param name="newList"></param>
         /// <param name="ignoreHiddenFields"></param>
-        private static object CopyListItems(Type list1Type, IList list1, IList list2, bool ignoreHiddenFields)
+        private static object CopyListItems(Type listType, IList oldList, IList newList, bool ignoreHiddenFields)
         {
-            // Clears list1 in place and refills it from list2. A null list2 gives null. The item
-            // type comes from the first generic argument.
-            if (list1 == null && list2 != null)
-                list1 = (IList)Activator.CreateInstance(list1Type, 0);
+            // Clears oldList in place and refills it from newList. A null newList gives null. The
+            // item type comes from the first generic argument.
+            if (oldList == null && newList != null)
+                oldList = (IList)Activator.CreateInstance(listType, 0);
 
-            if (list1 != null)
+            if (oldList != null)
             {
-                list1.Clear();
+                oldList.Clear();
 
-                if (list2 != null)
+                if (newList != null)
                 {
-                    foreach (var newObj in list2)
+                    foreach (var newObj in newList)
                     {
-                        var objToAdd = list1Type.GetGenericArguments()[0];
+                        var itemType = listType.GetGenericArguments()[0];
 
                         // Base types are added as they are; other items are recast into new
                         // instances.
-                        if (BaseUtil.IsBaseType(objToAdd))
+                        if (BaseUtil.IsBaseType(itemType))
                         {
-                            list1.Add(newObj);
+                            oldList.Add(newObj);
                         }
                         else
                         {
-                            var instance = Activator.CreateInstance(objToAdd);
+                            var instance = Activator.CreateInstance(itemType);
                             RecastUtil.Recast(instance, newObj, ignoreHiddenFields);
 
-                            list1.Add(instance);
+                            oldList.Add(instance);
                         }
                     }
                 }
                 else
                 {
-                    list1 = null;
+                    oldList = null;
                 }
             }
 
-            return list1;
+            return oldList;
+
         }
 
         private static bool IsDefaultValue(object currentValue)

@@ -86,17 +86,15 @@ namespace PhotoBooth.Base.Utils
             var catalogApi = GetClient().CatalogApi;
             var locationApi = GetClient().LocationsApi;
             var cat = catalogApi.ListCatalog();
-            var al = locationApi.ListLocations();
+            var locations = locationApi.ListLocations();
             // Reads the whole catalog, following cursors page by page.
-            var ff = RetrieveAllItemsViaPagination(catalogApi);
+            var allObjects = RetrieveAllItemsViaPagination(catalogApi);
             var squareItemsOnly = new List<CatalogObject>();
             var squareModifiersOnly = new List<CatalogObject>();
             var squareCatsOnly = new List<CatalogObject>();
 
-            foreach (var squareItem in ff.OrderBy(i => i.Type))
+            foreach (var squareItem in allObjects.OrderBy(i => i.Type))
             {
-                var z = JsonConvert.SerializeObject(squareItem);
-
                 switch (squareItem.Type)
                 {
                     case "CATEGORY":
@@ -118,15 +116,16 @@ namespace PhotoBooth.Base.Utils
             // cached, and being non-null it is returned later without a refetch.
             var locid = string.Empty;
 
-            if (al.Locations?.Any() ?? false)
-                locid = al.Locations.First().Id;
+            if (locations.Locations?.Any() ?? false)
+                locid = locations.Locations.First().Id;
 
             CacheUtil.AddItemsToCache(_squareItemsKey, squareItemsOnly);
             CacheUtil.AddItemsToCache(_squareCategoriesKey, squareCatsOnly);
             CacheUtil.AddItemsToCache(_squareModifiersKey, squareModifiersOnly);
             CacheUtil.AddItemsToCache(_squareLocationKey, locid);
 
-            return ff;
+            return allObjects;
+
         }
 
         /// <summary>

@@ -52,24 +52,24 @@ namespace PhotoBooth.Base.Utils
                     streamWriter.Close();
                 }
 
-                using (var responseR = (HttpWebResponse)http.GetResponse())
+                using (var response = (HttpWebResponse)http.GetResponse())
                 {
                     // Only 200 and 201 are returned. GetResponse itself throws WebException for
                     // error statuses.
-                    if (responseR.StatusCode == HttpStatusCode.OK || responseR.StatusCode == HttpStatusCode.Created)
+                    if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Created)
                     {
-                        using (var steam = responseR.GetResponseStream())
+                        using (var stream = response.GetResponseStream())
                         {
                             // Decodes using the response charset when one is given, otherwise with
                             // StreamReader's default, UTF-8.
-                            return (string.IsNullOrWhiteSpace(responseR.CharacterSet)
-                                 ? new System.IO.StreamReader(steam)
-                                 : new System.IO.StreamReader(steam, Encoding.GetEncoding(responseR.CharacterSet)))
+                            return (string.IsNullOrWhiteSpace(response.CharacterSet)
+                                 ? new System.IO.StreamReader(stream)
+                                 : new System.IO.StreamReader(stream, Encoding.GetEncoding(response.CharacterSet)))
                             .ReadToEnd();
                         }
                     }
                     else
-                        throw new Exception(responseR.StatusDescription);
+                        throw new Exception(response.StatusDescription);
                 }
             }
         }
@@ -92,21 +92,21 @@ namespace PhotoBooth.Base.Utils
                     http.Headers.Add(kvp.Key, kvp.Value);
             }
 
-            using (var responseR = (HttpWebResponse)http.GetResponse())
+            using (var response = (HttpWebResponse)http.GetResponse())
             {
                 // Only 200 counts as success here; 201 or 204 throw.
-                if (responseR.StatusCode == HttpStatusCode.OK)
+                if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    using (var steam = responseR.GetResponseStream())
+                    using (var stream = response.GetResponseStream())
                     {
-                        return (string.IsNullOrWhiteSpace(responseR.CharacterSet)
-                             ? new System.IO.StreamReader(steam)
-                             : new System.IO.StreamReader(steam, Encoding.GetEncoding(responseR.CharacterSet)))
+                        return (string.IsNullOrWhiteSpace(response.CharacterSet)
+                             ? new System.IO.StreamReader(stream)
+                             : new System.IO.StreamReader(stream, Encoding.GetEncoding(response.CharacterSet)))
                         .ReadToEnd();
                     }
                 }
                 else
-                    throw new Exception(responseR.StatusDescription);
+                    throw new Exception(response.StatusDescription);
             }
         }
 
@@ -126,15 +126,15 @@ namespace PhotoBooth.Base.Utils
 
             byte[] raw = new byte[] { };
 
-            using (var responseR = (HttpWebResponse)http.GetResponse())
+            using (var response = (HttpWebResponse)http.GetResponse())
             {
-                if (responseR.StatusCode == HttpStatusCode.OK)
+                if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    using (var steam = responseR.GetResponseStream())
+                    using (var stream = response.GetResponseStream())
                     {
                         using (var ms = new System.IO.MemoryStream())
                         {
-                            steam.CopyTo(ms);
+                            stream.CopyTo(ms);
                             raw = ms.ToArray();
 
                             // fileSize is the byte count of the body actually read, not the
@@ -143,18 +143,19 @@ namespace PhotoBooth.Base.Utils
 
                             // The stream has already been consumed, so only the charset header
                             // decides the encoding; without one it is UTF-8.
-                            var temp = string.IsNullOrWhiteSpace(responseR.CharacterSet)
-                             ? new System.IO.StreamReader(steam)
-                             : new System.IO.StreamReader(steam, Encoding.GetEncoding(responseR.CharacterSet));
+                            var reader = string.IsNullOrWhiteSpace(response.CharacterSet)
+                             ? new System.IO.StreamReader(stream)
+                             : new System.IO.StreamReader(stream, Encoding.GetEncoding(response.CharacterSet));
 
-                            encoding = temp.CurrentEncoding;
+                            encoding = reader.CurrentEncoding;
+
 
                             return raw;
                         }
                     }
                 }
                 else
-                    throw new Exception(responseR.StatusDescription);
+                    throw new Exception(response.StatusDescription);
             }
         }
     }

@@ -48,10 +48,11 @@ namespace PhotoBooth.Base.Models.Print
             {
                 throw new Exception("Invalid size '" + size + "'");
             }
-            string sHeight = splits[1].ToString();
-            string sWid = splits[0].ToString();
-            WidthInches = double.Parse(sHeight);
-            HeightInches = double.Parse(sWid);
+            string sWidth = splits[1];
+            string sHeight = splits[0];
+            WidthInches = double.Parse(sWidth);
+            HeightInches = double.Parse(sHeight);
+
         }
 
         public override string ToString()

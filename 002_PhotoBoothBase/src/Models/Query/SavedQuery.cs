@@ -36,13 +36,14 @@ namespace PhotoBooth.Base.Models.Query
         public static SavedQuery GetByCode(string code)
         {
             if (string.IsNullOrEmpty(code)) return null;
-            var results = new List<SqlParameter>()
+            var sqlParams = new List<SqlParameter>()
             {
                 new SqlParameter("@Code", code)
             };
             using(var dbb = new DBBase())
             {
-                var sq = dbb.GetResultList<SavedQuery>("SavedQueryGetByCode", results).FirstOrDefault();
+                var sq = dbb.GetResultList<SavedQuery>("SavedQueryGetByCode", sqlParams).FirstOrDefault();
+
                 if (sq != null)
                 {
                     sq.PostLoad();

@@ -95,7 +95,7 @@ namespace PhotoBooth.Base.Models.Store
         public void Print(User user)
         {
             if (!Items.Any()) throw new Exception("There are no items in the cart");
-            List<PrintQueue> print = new List<PrintQueue>();
+            List<PrintQueue> queues = new List<PrintQueue>();
             
             var printers = Printer.GetByLocation(this.LocationID, true);
             foreach (var p in Items)
@@ -111,10 +111,10 @@ namespace PhotoBooth.Base.Models.Store
 
                 // Printers are loaded once for the location and reused for each item.
                 Printer printer = GetPrinterByTemplate(printers, toPrint);
-                var queue = print.FirstOrDefault(q => q.PrinterGUID == printer.GUID);
+                var queue = queues.FirstOrDefault(q => q.PrinterGUID == printer.GUID);
                 if (queue == null)
                 {
-                    print.Add(queue = new PrintQueue() { PrinterGUID = printer.GUID, LocationID = this.LocationID });
+                    queues.Add(queue = new PrintQueue() { PrinterGUID = printer.GUID, LocationID = this.LocationID });
                 }
 
                 // A quantity of zero or less adds no queue entries but the item still passes
@@ -139,7 +139,8 @@ namespace PhotoBooth.Base.Models.Store
 
             // Queues are saved only after every item has been checked, so a missing template stops
             // all printing for the cart.
-            print.ForEach(queue => queue.Save(user));
+            queues.ForEach(queue => queue.Save(user));
+
             this.IsComplete = this.IsPrinted = true;
             this.DateCompleted = this.DatePrinted = DateTime.UtcNow;
             this.Save(user);
