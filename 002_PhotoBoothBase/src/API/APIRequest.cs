@@ -139,8 +139,7 @@ namespace PhotoBooth.Base.API
         {
             if (typeof(T) == typeof(string))
             {
-                object str = (object)GetRequestString(key);
-                return (T)Convert.ChangeType(str, typeof(T));
+                return (T)Convert.ChangeType(GetRequestString(key), typeof(T));
             }
             T val = Request.GetValue<T>(key);
             if (val != null)
@@ -157,7 +156,7 @@ namespace PhotoBooth.Base.API
 
         public string GetRequestString(string key)
         {
-            string value = Request.GetValue<string>(key) ?? null;
+            string value = Request.GetValue<string>(key);
             return TrimQuotes(value);
         }  
         #endregion

@@ -156,7 +156,7 @@ namespace PhotoBooth.Base.DB
 							}
 
 							// Row values keep the reader's column order.
-							row.ItemArray = fieldList.ToArray(); ;
+							row.ItemArray = fieldList.ToArray();
 
 							retVal.Rows.Add(row);
 						}

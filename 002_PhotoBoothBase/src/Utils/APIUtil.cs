@@ -91,8 +91,7 @@ namespace PhotoBooth.Base.Utils
             // rather than throwing when Data is null, unless the response is invalid.
             if (response.Data != null)
             {
-                var renderedTemplatess = JArray.FromObject(response.Data).ToObject<List<RenderedTemplate>>();
-                return renderedTemplatess;
+                return JArray.FromObject(response.Data).ToObject<List<RenderedTemplate>>();
             }
             if (!response.IsValid) throw new Exception(response.Message);
             return new List<RenderedTemplate>();
@@ -110,8 +109,7 @@ namespace PhotoBooth.Base.Utils
             // A null Data is treated as failure and throws with the API message.
             if (response.Data != null)
             {
-                var renderedTemplatess = JArray.FromObject(response.Data).ToObject<List<RenderedTemplate>>();
-                return renderedTemplatess;
+                return JArray.FromObject(response.Data).ToObject<List<RenderedTemplate>>();
             }
             throw new Exception(response.Message);
         }
@@ -348,8 +346,7 @@ namespace PhotoBooth.Base.Utils
             var response = GetAPIResponse(authToken, endpoint, item);
             if (response.IsValid && response.Data != null)
             {
-                var newItem = JToken.FromObject(response.Data).ToObject<bool>();
-                return newItem;
+                return JToken.FromObject(response.Data).ToObject<bool>();
             }
             throw new Exception(response.Message);
         }
@@ -375,8 +372,7 @@ namespace PhotoBooth.Base.Utils
                 return ip;
             }
 
-            var split = ip.Substring(0, ip.IndexOf(":"));
-            return split;
+            return ip.Substring(0, ip.IndexOf(":"));
         }
 
         /// <summary>
@@ -448,8 +444,7 @@ namespace PhotoBooth.Base.Utils
             }
 
             var output = GetWebResponse(string.Join("/", new string[] { BaseURL, localEndpoint }), values, files, method, headers);
-            var j = JsonConvert.DeserializeObject<APIResponse>(output);
-            return j;
+            return JsonConvert.DeserializeObject<APIResponse>(output);
         }
 
         public static string GetWebResponse(string endpoint, Dictionary<string, object> values = null, List<APIFile> files = null, string method = "POST", Dictionary<string, string> headers = null)

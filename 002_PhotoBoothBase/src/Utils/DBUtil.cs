@@ -23,8 +23,7 @@ namespace PhotoBooth.Base.Utils
 
         static DBUtil() {
             _sprocParameters = new ConcurrentDictionary<string, Dictionary<string, SqlParameter>>();
-            // This timer is replaced by the next line, so the cache is cleared every 30 minutes.
-            _sprocParameterCleaner = new System.Timers.Timer(TimeSpan.FromMinutes(15).TotalMilliseconds);
+            // The cache is cleared every 30 minutes.
             _sprocParameterCleaner = new System.Timers.Timer(TimeSpan.FromMinutes(30).TotalMilliseconds);
             _sprocParameterCleaner.Elapsed += CleanParameterList;
             _sprocParameterCleaner.AutoReset = true;
@@ -320,7 +319,6 @@ namespace PhotoBooth.Base.Utils
 
             if (results.Any()) {
                 element = results.First();
-
                 return true;
             }
 

@@ -219,7 +219,6 @@ namespace PhotoBooth.Base.Utils
             T instance = Activator.CreateInstance<T>();
             instance.GUID = refBaseItemGUID;
             return LogUtil.LogException(ex, session, instance, type, contextGUID);
-
         }
 
         /// <summary>

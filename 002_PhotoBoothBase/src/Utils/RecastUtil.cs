@@ -179,7 +179,6 @@ namespace PhotoBooth.Base.Utils
             }
 
             return oldList;
-
         }
 
         private static bool IsDefaultValue(object currentValue)

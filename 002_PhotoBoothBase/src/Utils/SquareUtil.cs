@@ -125,7 +125,6 @@ namespace PhotoBooth.Base.Utils
             CacheUtil.AddItemsToCache(_squareLocationKey, locid);
 
             return allObjects;
-
         }
 
         /// <summary>

@@ -146,7 +146,6 @@ namespace PhotoBooth.Base.Utils
                             var reader = string.IsNullOrWhiteSpace(response.CharacterSet)
                              ? new System.IO.StreamReader(stream)
                              : new System.IO.StreamReader(stream, Encoding.GetEncoding(response.CharacterSet));
-
                             encoding = reader.CurrentEncoding;
 
 

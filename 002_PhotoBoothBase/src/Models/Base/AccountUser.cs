@@ -36,7 +36,7 @@ namespace PhotoBooth.Base.Models.Base
         {
             if (_perms == null)
             {
-                _perms = string.IsNullOrEmpty(RawPermissions) ? _perms = new UserPermissions() : new UserPermissions(RawPermissions);
+                _perms = string.IsNullOrEmpty(RawPermissions) ? new UserPermissions() : new UserPermissions(RawPermissions);
             }
             return _perms;
         }

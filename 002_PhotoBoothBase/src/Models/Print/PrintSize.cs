@@ -52,7 +52,6 @@ namespace PhotoBooth.Base.Models.Print
             string sHeight = splits[0];
             WidthInches = double.Parse(sWidth);
             HeightInches = double.Parse(sHeight);
-
         }
 
         public override string ToString()

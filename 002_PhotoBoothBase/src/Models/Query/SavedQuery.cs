@@ -43,7 +43,6 @@ namespace PhotoBooth.Base.Models.Query
             using(var dbb = new DBBase())
             {
                 var sq = dbb.GetResultList<SavedQuery>("SavedQueryGetByCode", sqlParams).FirstOrDefault();
-
                 if (sq != null)
                 {
                     sq.PostLoad();

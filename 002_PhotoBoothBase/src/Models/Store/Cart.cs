@@ -140,7 +140,6 @@ namespace PhotoBooth.Base.Models.Store
             // Queues are saved only after every item has been checked, so a missing template stops
             // all printing for the cart.
             queues.ForEach(queue => queue.Save(user));
-
             this.IsComplete = this.IsPrinted = true;
             this.DateCompleted = this.DatePrinted = DateTime.UtcNow;
             this.Save(user);

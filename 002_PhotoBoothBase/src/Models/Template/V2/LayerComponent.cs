@@ -181,7 +181,6 @@ namespace PhotoBooth.Base.Models.Template.V2
             int standardSize = 1200;
             // The factor is 33/1200 = 0.0275, e.g. 1200px high gives 33.
             float factor = 33f / standardSize;
-
             float width = factor * template.WidthPx;
             float height = factor * template.HeightPx;
             // (width / height) × height equals width, so the size follows canvas width only; e.g.
