@@ -18,7 +18,7 @@ namespace PhotoBooth.Base.API
 		/// <summary>
 		/// Runs CleanOldRequests every 600000 ms (10 minutes).
 		/// </summary>
-		private static readonly ExecutionDelay _cleaner = ExecutionDelayUtil.AddDelay(CleanOldRequests, 600000, true);
+		private static readonly ExecutionDelay _cleaner = ExecutionDelayUtil.AddDelay(CleanOldRequests, cleanerMS, true);
 		private static object _locker = new object();
 		private const int cleanerMS = 600000;
 		private const int cleanAfter = 15;

@@ -15,7 +15,7 @@ namespace PhotoBooth.Base.Models
         /// <summary>
         /// -1 marks an unbounded field size.
         /// </summary>
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string Details { get; set; }
         public Guid? UserGUID { get; set; }
         [FieldSize(40)]

@@ -59,7 +59,7 @@ namespace PhotoBooth.Base.Models
         /// <summary>
         /// JSON copy of Tags, kept in step by PreSave and PostLoad.
         /// </summary>
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawTags { get; set; } = "[]";
 
         public List<string> Tags { get; set; } = new List<string>();

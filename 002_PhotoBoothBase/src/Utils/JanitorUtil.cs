@@ -10,13 +10,11 @@ public static class JanitorUtil {
     private static readonly List<ExecutionDelay> _tasks = new List<ExecutionDelay>();
 
     public static void StartCleanup() {
-        // Intervals in milliseconds: 3600000 is 1 hour, 14400000 is 4 hours, 28800000 is 8 hours,
-        // 43200000 is 12 hours, and 86400000 is 24 hours.
-        InitJob(Hourly, 3600000);
-        InitJob(FourHours, 14400000);
-        InitJob(EightHours, 28800000);
-        InitJob(TwelveHours, 43200000);
-        InitJob(Daily, 86400000);
+        InitJob(Hourly, PropsUtil.Hour);
+        InitJob(FourHours, 4 * PropsUtil.Hour);
+        InitJob(EightHours, 8 * PropsUtil.Hour);
+        InitJob(TwelveHours, 12 * PropsUtil.Hour);
+        InitJob(Daily, PropsUtil.Day);
     }
 
     private static bool Hourly() {
@@ -50,6 +48,6 @@ public static class JanitorUtil {
     /// </summary>
     private static void InitJob(Func<bool> job, int ms) {
         _tasks.Add(ExecutionDelayUtil.AddDelay(job, ms, recurringItem: true));
-        _ = ExecutionDelayUtil.AddDelay(job, 60000);
+        _ = ExecutionDelayUtil.AddDelay(job, PropsUtil.Minute);
     }
 }

@@ -12,7 +12,7 @@ namespace PhotoBooth.Base.Utils
         /// <summary>
         /// Form-encodes the pairs, e.g. {"a":"x y"} becomes "a=x+y". A null body sends no content.
         /// </summary>
-        public static string GetHttpPOSTResponse(string url, Dictionary<string, string> reqBody, Dictionary<string, string> headers = null, string referer = null, int timeoutMS = 60000)
+        public static string GetHttpPOSTResponse(string url, Dictionary<string, string> reqBody, Dictionary<string, string> headers = null, string referer = null, int timeoutMS = PropsUtil.Minute)
         {
             string serializedObject = null;
             if (reqBody != null)
@@ -21,7 +21,7 @@ namespace PhotoBooth.Base.Utils
             return GetHttpPOSTResponse(url, serializedObject, true, headers, referer, timeoutMS);
         }
 
-        public static string GetHttpPOSTResponse(string url, string serializedObject, bool sendAsFormData = true, Dictionary<string, string> headers = null, string referer = null, int timeoutMS = 60000)
+        public static string GetHttpPOSTResponse(string url, string serializedObject, bool sendAsFormData = true, Dictionary<string, string> headers = null, string referer = null, int timeoutMS = PropsUtil.Minute)
         {
             var http = (HttpWebRequest)WebRequest.Create(url);
 
@@ -74,11 +74,11 @@ namespace PhotoBooth.Base.Utils
             }
         }
 
-        public static string GetHttpGETResponse(string url, Dictionary<string, string> headers = null, string referer = null, int timeoutMS = 60000)
+        public static string GetHttpGETResponse(string url, Dictionary<string, string> headers = null, string referer = null, int timeoutMS = PropsUtil.Minute)
         {
             var http = (HttpWebRequest)WebRequest.Create(url);
 
-            // The timeout is in milliseconds; the default of 60000 is one minute.
+            // The timeout is in milliseconds; the default is one minute.
             http.Timeout = timeoutMS;
 
             // Set the referer

@@ -34,7 +34,7 @@ namespace PhotoBooth.Base.Models.Base
         public Guid? PrimaryLocationID { get; set; }
         [FieldSize(256)]
         public string EmailSubject { get; set; }
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string EmailBody { get; set; }
 
         #region Constructors

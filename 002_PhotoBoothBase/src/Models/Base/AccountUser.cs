@@ -27,7 +27,7 @@ namespace PhotoBooth.Base.Models.Base
                 return GetPermissions();
             }
         }
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawPermissions { get; set; }
         /// <summary>
         /// Parsed lazily and cached; an empty RawPermissions gives default permissions.

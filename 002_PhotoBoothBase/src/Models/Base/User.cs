@@ -23,7 +23,7 @@ namespace PhotoBooth.Base.Models.Base
         /// Assigning a value clears the reset flag, so a plain assignment alone does not cause
         /// hashing on Save.
         /// </summary>
-        [FieldSize(-1)] public string Password
+        [FieldSize(FieldSizeAttribute.MaxLength)] public string Password
         {
             get { return _pwd; }
             set

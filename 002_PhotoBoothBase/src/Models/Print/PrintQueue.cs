@@ -13,7 +13,7 @@ namespace PhotoBooth.Base.Models.Print
     /// </summary>
     public class PrintQueue : BaseItem, ILocationOptional
     {
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawItems { get; set; }
         public bool IsComplete { get; set; } = false;
         [TableReference(typeof(Printer), "GUID")]

@@ -29,7 +29,7 @@ namespace PhotoBooth.Base.Models.Print
         public Guid AccountID { get; set; }
         public bool IsDefault { get; set; }
         public bool IsActive { get; set; } = true;
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawSizes { get; set; } = "4x6";
         /// <summary>
         /// Each read goes through GetSizes, which parses RawSizes once and then returns the cached,

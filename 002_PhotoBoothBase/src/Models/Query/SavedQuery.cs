@@ -24,7 +24,7 @@ namespace PhotoBooth.Base.Models.Query
         [FieldSize(128)]
         public string SortDirection { get; set; }
 
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawFilters { get; set; }
 
         public List<ColumnSearch> Filters { get; set; } = new List<ColumnSearch>();

@@ -17,7 +17,7 @@ namespace PhotoBooth.Base.Models.Store
     /// </summary>
     public class Cart : BaseItem, ILocationOwned
     {
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawItems { get; set; }
 
         public bool IsPrinted { get; set; } = false;

@@ -22,7 +22,7 @@ namespace PhotoBooth.Base.Models.Store
         /// </summary>
         public bool IsCashOrder { get; set; } = true;
 
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawItems { get; set; }
 
         public double Total { get; set; }

@@ -40,7 +40,7 @@ namespace PhotoBooth.Base.Models.Store
         public ProductType ProductType { get; set; }
 
         // print config
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawPrintConfig { get; set; }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace PhotoBooth.Base.Models.Store
 
         // pricing
 
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawDiscounts { get; set; }
 
         public List<Discount> Discounts { get; set; } = new List<Discount>();

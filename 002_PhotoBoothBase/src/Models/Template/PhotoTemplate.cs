@@ -24,10 +24,10 @@ namespace PhotoBooth.Base.Models.Template
 		
 		public TemplateVersion Version => TemplateVersion.V1;
 
-		[FieldSize(-1)]
+		[FieldSize(FieldSizeAttribute.MaxLength)]
 		public string RawCanvas { get; set; }
 
-		[FieldSize(-1)]
+		[FieldSize(FieldSizeAttribute.MaxLength)]
 		public string RawTemplatePhotos { get; set; }
 
 		[FieldSize(128)]

@@ -35,13 +35,13 @@ namespace PhotoBooth.Base.Models.Template.V2
         public int WidthPx { get; set; }
         public int HeightPx { get; set; }
 
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawLayers { get; set; }
 
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawStaticImages { get; set; }
 
-        [FieldSize(-1)]
+        [FieldSize(FieldSizeAttribute.MaxLength)]
         public string RawTokens { get; set; }
 
         public List<Layer> Layers { get; set; } = new List<Layer>();
