@@ -17,8 +17,8 @@ namespace PhotoBooth.Base.Models.Template
             // frames and logos, which use Template lookups.
             var templateMainPhotoComponent = new PhotoTemplateComponent(new PhotoLookup(PhotoLookupType.Dynamic, photo));
 
-            // These opacities feed the 1.25 alpha rule. For example, 85 gives alpha 106 and 92.5
-            // gives 115. The default of 100 keeps the colour opaque.
+            // These opacities become the colour's alpha at 2.55 per percent. For example, 85 gives
+            // alpha 216 and 92.5 gives 235. The default of 100 keeps the colour opaque.
             var templateGreenColorComponent = new ColorTemplateComponent() { Color = "#5bfd00", Opacity = 85 };
             var templateRedColorComponent = new ColorTemplateComponent() { Color = "#fd0000", Opacity = 92.5 };
             var templateBlackColorComponent = new ColorTemplateComponent() { Color = "#000", Opacity = 100 };
