@@ -61,34 +61,34 @@ namespace PhotoBooth.Base.Models.Store
             return _photo;
         }
 
-        private RenderedTemplate _rt;
+        private RenderedTemplate _renderedTemplate;
         protected RenderedTemplate GetRenderedTemplate()
         {
-            if (_rt == null)
+            if (_renderedTemplate == null)
             {
                 if (RenderedTemplateGUID.HasValue && LoadReferences == true)
                 {
-                    _rt = new RenderedTemplate(RenderedTemplateGUID.Value);
+                    _renderedTemplate = new RenderedTemplate(RenderedTemplateGUID.Value);
                 }
             }
-            return _rt;
+            return _renderedTemplate;
         }
 
-        private List<RenderedTemplate> _pos;
+        private List<RenderedTemplate> _printOptions;
         protected List<RenderedTemplate> GetPrintOptions()
         {
             // An empty cached list is reloaded on every read, so a photo with no print renders
             // queries each time.
-            if (_pos == null || !_pos.Any())
+            if (_printOptions == null || !_printOptions.Any())
             {
                 if (LoadReferences == true)
                 {
                     var list = RenderedTemplate.GetByPhoto(PhotoGUID);
-                    _pos = new List<RenderedTemplate>();
-                    _pos.AddRange(list.Where(a => a.TemplateType == TemplateType.Print));
+                    _printOptions = new List<RenderedTemplate>();
+                    _printOptions.AddRange(list.Where(a => a.TemplateType == TemplateType.Print));
                 }
             }
-            return _pos;
+            return _printOptions;
         }
 
         public CartItem() : base() { }

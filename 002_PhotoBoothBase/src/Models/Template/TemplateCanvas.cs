@@ -50,7 +50,6 @@ namespace PhotoBooth.Base.Models.Template
 
         public string RenderHTML(PhotoTemplate masterTemplate, TemplateInfo info)
         {
-            var img = new Bitmap(WidthPx, HeightPx);
             var sb = new StringBuilder();
             sb.AppendLine("<html>");
             sb.AppendLine("<head></head>");
