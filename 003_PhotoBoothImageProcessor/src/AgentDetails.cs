@@ -157,7 +157,7 @@ namespace PhotoBooth.ImageProcessor
                 IsRestarting = true;
                 _restartTimer = new Timer(SecondsTillRestart * 1000);
                 AddQueueMessage("Retrying at " + time.AddSeconds(SecondsTillRestart).ToLongTimeString());
-                _restartTimer.Elapsed += (object args, ElapsedEventArgs obj) =>
+                _restartTimer.Elapsed += (object sender, ElapsedEventArgs e) =>
                 {
                     AddQueueMessage("Attempting start now (" + DateTime.Now.ToLongTimeString() + ")");
                     IsRestarting = false;

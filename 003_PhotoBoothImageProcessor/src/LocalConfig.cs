@@ -60,7 +60,7 @@ namespace PhotoBooth.ImageProcessor
         public bool AutoStartOnLoad { get; set; } = true;
 
         [JsonProperty("autorestart")]
-        public Dictionary<AgentType, bool> AutoRetartOnLoad { get; set; } = new Dictionary<AgentType, bool>() {
+        public Dictionary<AgentType, bool> AutoRestartOnLoad { get; set; } = new Dictionary<AgentType, bool>() {
                 { AgentType.Upload, true},
                 { AgentType.Print, true},
                 { AgentType.Move, true},

@@ -99,8 +99,8 @@ namespace PhotoBooth.ImageProcessor
         {
             try
             {
-                var response = APIUtil.Login(email.Text, password.Text);
-                LoginSuccess(response);
+                var session = APIUtil.Login(email.Text, password.Text);
+                LoginSuccess(session);
             }
             catch (Exception ex)
             {
@@ -136,9 +136,9 @@ namespace PhotoBooth.ImageProcessor
             {
                 // UserID.Value throws when no user ID is stored. The catch below handles that like
                 // any other load failure.
-                List<PhotoBooth.Base.Models.Base.Location> response = APIUtil.GetLocationsByUser(_config.UserToken, _config.UserID.Value);
+                List<PhotoBooth.Base.Models.Base.Location> locations = APIUtil.GetLocationsByUser(_config.UserToken, _config.UserID.Value);
                 _locations.Clear();
-                _locations.AddRange(response);
+                _locations.AddRange(locations);
 
                 foreach (var loc in _locations)
                 {
@@ -185,9 +185,9 @@ namespace PhotoBooth.ImageProcessor
 
                  try
                 {
-                    Base.Models.Base.APISession response = APIUtil.CreateLocationSession(_config.UserToken, id);
-                    _config.Token = response.Token;
-                    _config.TokenExpires = response.DateExpires;
+                    Base.Models.Base.APISession session = APIUtil.CreateLocationSession(_config.UserToken, id);
+                    _config.Token = session.Token;
+                    _config.TokenExpires = session.DateExpires;
                     _config.Save();
 
                     // The form closes only after the location session is stored.
@@ -237,7 +237,7 @@ namespace PhotoBooth.ImageProcessor
 
         #endregion
 
-        private void useExisting_Click_1(object sender, EventArgs e)
+        private void useExisting_Click(object sender, EventArgs e)
         {
             Close();
         }
@@ -392,7 +392,7 @@ namespace PhotoBooth.ImageProcessor
             this.useExisting.Text = "Use Existing Login";
             this.useExisting.UseVisualStyleBackColor = false;
             this.useExisting.Visible = false;
-            this.useExisting.Click += new System.EventHandler(this.useExisting_Click_1);
+            this.useExisting.Click += new System.EventHandler(this.useExisting_Click);
             // 
             // btnNoLogin
             // 

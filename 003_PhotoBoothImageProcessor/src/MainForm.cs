@@ -37,7 +37,7 @@ namespace PhotoBooth.ImageProcessor
         private void AddAgent(AgentDetails agent, CheckBox check, params Control[] row)
         {
             agent.DoRun = _config.Agents.Contains(agent.Agent);
-            agent.SetAutoRestart(_config.AutoRetartOnLoad[agent.Agent]);
+            agent.SetAutoRestart(_config.AutoRestartOnLoad[agent.Agent]);
             check.Checked = agent.DoRun;
             check.Tag = agent;
             check.CheckedChanged += chkAgent_CheckedChanged;

@@ -162,7 +162,7 @@ namespace PhotoBooth.ImageProcessor
 			Guid loc = config.LocationID.Value;
 			var completeDir = Path.Combine(config.ProcessingDirectory, _complete);
 			var bulkDir = Path.Combine(config.ProcessingDirectory, _bulk);
-			var latenteDir = Path.Combine(config.ProcessingDirectory, _latent);
+			var latentDir = Path.Combine(config.ProcessingDirectory, _latent);
 			var today = DateTime.Now.ToString("yyyy-MM-dd");
 			var dir = Path.Combine(completeDir, today);
 			byte[] uploadbytes = bytes;
@@ -241,7 +241,7 @@ namespace PhotoBooth.ImageProcessor
 						uploadbytes = new byte[0];
 						goto case UploadStrategy.RealTime;
 					case UploadStrategy.DownTime:
-						dir = latenteDir;
+						dir = latentDir;
 						uploadbytes = new byte[0];
 						goto case UploadStrategy.RealTime;
 					default:
@@ -458,7 +458,7 @@ namespace PhotoBooth.ImageProcessor
 					var height = 0;
 					var width = 0;
 					TemplateVersion version = TemplateVersion.V2;
-					Guid? tempGuid = null;
+					Guid? fileTemplateGuid = null;
 					Guid? templateGuid = null;
 
 					try
@@ -472,7 +472,7 @@ namespace PhotoBooth.ImageProcessor
 								height = v2FT.HeightPx;
 								width = v2FT.WidthPx;
 								physicalLocation = FileUtil.SaveFile(Path.Combine(tmpDir, v2FT.GetFileName()), bmp);
-								tempGuid = v2FT.GUID;
+								fileTemplateGuid = v2FT.GUID;
 								break;
 							case PhotoTemplate v1Template:
 								v1Template.RenderImage(ti);
@@ -494,7 +494,7 @@ namespace PhotoBooth.ImageProcessor
 							WidthInPx = width,
 							Name = t.Name,
 							TemplateGUID = templateGuid,
-							FileTemplateGUID = tempGuid,
+							FileTemplateGUID = fileTemplateGuid,
 							PrimaryPhotoGUID = photo.GUID,
 							TemplateType = t.TemplateType,
 							LocationID = loc,
