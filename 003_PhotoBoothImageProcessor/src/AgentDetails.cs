@@ -1,4 +1,5 @@
 using PhotoBooth.Base.Exceptions;
+using PhotoBooth.Base.Utils;
 using System;
 using System.Collections.Generic;
 using System.Timers;
@@ -155,7 +156,7 @@ namespace PhotoBooth.ImageProcessor
             if (AutoRestart && !IsRestarting)
             {
                 IsRestarting = true;
-                _restartTimer = new Timer(SecondsTillRestart * 1000);
+                _restartTimer = new Timer(SecondsTillRestart * PropsUtil.Second);
                 AddQueueMessage("Retrying at " + time.AddSeconds(SecondsTillRestart).ToLongTimeString());
                 _restartTimer.Elapsed += (object sender, ElapsedEventArgs e) =>
                 {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Timers;
+using PhotoBooth.Base.Utils;
 
 namespace PhotoBooth.ImageProcessor
 {
@@ -20,7 +21,7 @@ namespace PhotoBooth.ImageProcessor
         static LogFile()
         {
             // The first access to this class starts the one-minute flush timer.
-            _timer = new Timer(60000);
+            _timer = new Timer(PropsUtil.Minute);
             _timer.Elapsed += WriteMessagesToFiles;
             _timer.Start();
         }
@@ -60,7 +61,7 @@ namespace PhotoBooth.ImageProcessor
                 foreach (var key in _pendingMessages.Keys)
                 {
                     var name = key.ToString();
-                    var prevFiles = Directory.GetFiles(dirPath, key.ToString() + "*");
+                    var prevFiles = Directory.GetFiles(dirPath, name + "*");
                     var part = prevFiles.Length;
                     // Output continues in the last numbered part and moves to a new part once that
                     // file exceeds 5000 bytes; for example, three parts with part 3 at 6000 bytes

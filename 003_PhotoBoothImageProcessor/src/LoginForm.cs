@@ -244,8 +244,8 @@ namespace PhotoBooth.ImageProcessor
 
         private void password_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Enter (char 13) in the password box runs the same path as the Login button.
-            if (e.KeyChar == 13)
+            // Enter in the password box runs the same path as the Login button.
+            if (e.KeyChar == (char)Keys.Enter)
                 login_Click(null, null);
         }
 

@@ -151,7 +151,7 @@ namespace PhotoBooth.ImageProcessor
                                     // The MemoryStream is disposed when the using block ends, so
                                     // this handler only works while Print runs synchronously
                                     // inside that block.
-                                    pd.PrintPage += (s, pe) => PrintHandler(s, pe, ms); ; ;
+                                    pd.PrintPage += (s, pe) => PrintHandler(s, pe, ms);
                                     pd.PrinterSettings.PrinterName = printer.Name;
 
                                     pd.Print();

@@ -71,7 +71,7 @@ namespace PhotoBooth.ImageProcessor
 			if (!IsInitialized)
 			{
 				IsInitialized = true;				
-				_timer.Elapsed += (sender, e) => UploadCurrentPhotos(config); ;
+				_timer.Elapsed += (sender, e) => UploadCurrentPhotos(config);
 			}
 			_timer.Start();
 			return true;
