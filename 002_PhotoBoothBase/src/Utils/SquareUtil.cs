@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using Square;
 using Square.Apis;
 using Square.Models;
